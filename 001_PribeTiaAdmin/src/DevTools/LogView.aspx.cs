@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Microsoft.Win32;
+using TelmeNix.Configuration;
+using PribeTia.Models;
+
+namespace PribeTia.Admin.DevTools
+{
+    public partial class LogView : Page
+    {
+
+        private static List<Color> colorList = new List<Color> { Color.DarkGreen, Color.Black, Color.Indigo, Color.MidnightBlue, Color.SaddleBrown, Color.DarkBlue, Color.DarkSlateBlue, Color.DarkMagenta, Color.DarkOliveGreen, Color.DarkSeaGreen, Color.DarkCyan, Color.DarkRed };
+
+
+        private Color GetColor(int thread)
+        {
+            if (colorList.Count > thread)
+                return colorList[thread];
+            return colorList[thread % colorList.Count()];
+        }
+        private string _sortDirection;
+        public void LoadGrid()
+        {
+            LogFile logFile = LogFile.GetLogFile();
+            if (logFile.Lines.Count > 0)
+            {
+                var sorted = logFile.Lines.OrderByDescending(o => o.LineTime).ToList();
+                uxLayoutLogGrid.DataSource = sorted;
+                uxLayoutLogGrid.DataBind();
+                GridViewFormat();
+            }
+            uxLabelLogFileTime.Text = logFile.TimeRetrieved.ToString(CultureInfo.InvariantCulture);
+        }
+
+        private void GridViewFormat()
+        {
+            foreach (GridViewRow row in uxLayoutLogGrid.Rows)
+            {
+                int thread = Convert.ToInt32(row.Cells[1].Text);
+                foreach (TableCell cell in row.Cells)
+                    cell.ForeColor = GetColor(thread);
+                
+                row.Cells[0].Font.Bold = true;
+                row.Cells[0].Font.Size = FontUnit.Small;
+                row.Cells[1].Font.Size = FontUnit.Large;
+                row.Cells[3].Font.Size = FontUnit.Small;
+
+                string exceptionData = row.Cells[5].Text;
+                if (exceptionData == @"&nbsp;")
+                {
+                    row.Cells[4].Controls.Remove(row.Cells[4].Controls[1]);
+                }
+                row.Cells[5].Visible = false;
+            }
+            uxLayoutLogGrid.HeaderRow.Cells[5].Visible = false;
+        }
+
+        protected void SetSortDirection(string sortDirection)
+        {
+            _sortDirection = sortDirection == "ASC" ? "DESC" : "ASC";
+        }
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            LoadGrid();
+        }
+
+        protected void OnViewClick(object sender, GridViewEditEventArgs e)
+        {
+            Control control = (Control)sender;
+            GridViewRow row = uxLayoutLogGrid.Rows[e.NewEditIndex];
+            
+            StringWriter sw = new StringWriter();
+            string str = row.Cells[5].Text;
+            HttpUtility.HtmlDecode(str, sw);
+            string scripting = sw.ToString();
+            
+            uxLabelOverflowView.InnerHtml = "<font size=\"2\"> " + scripting + "<font size=\"2\"> ";
+            uxLabelOverflowView.Visible = true;
+            LoadGrid();
+        }
+
+        protected void uxButtonRefresh_OnClick(object sender, EventArgs e)
+        {
+            uxLabelOverflowView.Visible = false;
+            LoadGrid();
+        }
+
+        protected void uxButtonDownload_OnClick(object sender, EventArgs e)
+        {
+            string downloadsPath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "{374DE290-123F-4565-9164-39C4925E467B}", String.Empty).ToString();
+            string destinationFile = downloadsPath + "\\" + "log.txt";
+            try
+            {
+                File.Copy("log.txt", destinationFile);
+            }
+            catch (IOException)
+            {
+                int count = 1;
+
+                while (File.Exists(destinationFile))
+                {
+                    string tempFileName = string.Format("{0}({1})", "log", count++);
+                    destinationFile = Path.Combine(downloadsPath, tempFileName + ".txt");
+                }
+                File.Copy("log.txt", destinationFile);
+            }
+        }
+
+        protected void uxButtonOpen_OnClick(object sender, EventArgs e)
+        {
+            Process.Start("log.txt");
+        }
+
+        protected void uxLayoutLogGrid_OnSorting(object sender, GridViewSortEventArgs e)
+        {
+            LogFile logFile = LogFile.GetLogFile();
+            if (logFile.Lines.Count > 0)
+            {
+
+                List<LogLine> myLogLines = new List<LogLine>();
+
+                var logTypes = typeof(LogLine);
+                PropertyInfo sortProperty = logTypes.GetProperty(e.SortExpression);
+
+                _sortDirection = ViewState["SortDirection"] as string;
+                SetSortDirection(_sortDirection);
+                ViewState["SortDirection"] = _sortDirection;
+                myLogLines = _sortDirection == "ASC"
+                    ? logFile.Lines.OrderBy(o => sortProperty.GetValue(o, null)).ToList()
+                    : logFile.Lines.OrderByDescending(o => sortProperty.GetValue(o, null)).ToList();
+
+                uxLayoutLogGrid.DataSource = myLogLines;
+                uxLayoutLogGrid.DataBind();
+                GridViewFormat();
+            }
+
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.Security;
+using System.Web.Configuration;
+
+
+using PribeTia.Admin.Methods;
+
+namespace PribeTia.Admin
+{
+    public partial class Login : System.Web.UI.Page
+    {
+        #region Fields (2) 
+
+        private const string SuperAdminPW = "1234";
+        private const string SuperAdminUN = "SuperAdmin";
+
+        #endregion Fields 
+
+        #region Methods (4) 
+
+        // Protected Methods (4) 
+
+        protected void Login_Click(object sender, EventArgs e)
+        {
+            string UserName = uxFieldUsername.Text;
+            string UserPassword = uxFieldPassword.Text;            
+            SetUserSession(UserName, UserPassword);
+        }
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            SuperAdminPassthrough();
+        }
+
+        protected void SetUserSession(string un, string pw)
+        {
+            if (FormsAuthentication.Authenticate(un, pw))
+            {
+                FormsAuthentication.RedirectFromLoginPage(un, true);
+
+                var NickName = un.ToString();
+                Session["Locations"] = WebConfigurationManager.AppSettings[NickName].ToString();
+                Session["Test"] = "Testing"; 
+
+                Session.Add("Username", un);
+            }                        
+          }
+
+        protected void SuperAdminPassthrough()
+        {
+            using (ControlService.EngineControlServiceClient xClient = ControlService.EngineControlServiceClient.Create())
+            {
+                ControlService.EngineConfiguration xEngineConfig = xClient.GetConfiguration();
+
+                if (!xEngineConfig.AdminAuthentication)
+                {
+                    SetUserSession(SuperAdminUN, SuperAdminPW);
+                }
+            }
+        }
+
+        #endregion Methods 
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using PribeTia.ControlService;
+using PribeTia.Models;
+
+namespace PribeTia.Admin.Setup
+{
+    public partial class Mapping : System.Web.UI.Page
+    {
+        #region Methods
+        private void SetGridView()
+        {
+            var modType = (MapperModule)Enum.GetValues(typeof(MapperModule)).GetValue(uxFieldModule.SelectedIndex);
+            var currentMapper = Mapper.GetMapperByMod(modType);
+
+            uxLayoutGridvewMappingPairs.DataSource = currentMapper.Columns;
+            uxLayoutGridvewMappingPairs.DataBind();
+
+            uxLabelModuleADSTableName.Text = currentMapper.CollectionName;
+            uxLabelModuleADSTablePrimaryKey.Text = currentMapper.CollectionKey;
+        }
+        private void ViewStateSet(string name, string value)
+        {
+            this.ViewState[name] = value;
+        }
+        private string ViewStateGet(string name)
+        {
+            return this.ViewState[name].ToString();
+        }
+        protected void SaveData(string sysaRioProperty, string adsColumn)
+        {
+            var modType = (MapperModule)Enum.GetValues(typeof(MapperModule)).GetValue(uxFieldModule.SelectedIndex);
+            var currenMapper1 = Mapper.GetMapperByMod(modType);
+            var currenMapper2 = Mapper.UpdateMapper(currenMapper1, sysaRioProperty, adsColumn);
+
+            Mapper.SaveMappings(currenMapper2);
+        }
+        #endregion
+        #region Events
+        
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!this.Page.IsPostBack)
+            {
+                //Fill Module combo with module names
+                List<string> combovalues = Enum.GetNames(typeof(MapperModule)).ToList();
+
+                foreach (string val in combovalues)
+                {
+                    ListItem item = new ListItem(val, uxFieldModule.Items.Count.ToString());
+                    uxFieldModule.Items.Add(item);
+                }
+
+                SetGridView();
+
+                EngineConfiguration configuration = null;
+                using (EngineControlServiceClient client = EngineControlServiceClient.Create())
+                {
+                    configuration = client.GetConfiguration();
+                }
+            }
+        }
+
+        protected void OnRowEditing(object sender, GridViewEditEventArgs e)
+        {
+            uxLayoutGridvewMappingPairs.EditIndex = e.NewEditIndex;
+            SetGridView();
+        }
+
+        protected void OnUpdate(object sender, EventArgs e)
+        {
+            int rowindex = uxLayoutGridvewMappingPairs.EditIndex;
+            string lsColumName = uxLayoutGridvewMappingPairs.Rows[rowindex].Cells[0].Text;
+            string sysaRioProperty = lsColumName;
+
+            string adsColumn = ViewStateGet(lsColumName);
+
+            SaveData(sysaRioProperty, adsColumn);
+
+            uxLayoutGridvewMappingPairs.EditIndex = -1;
+            SetGridView();
+        }
+
+        protected void OnCancel(object sender, EventArgs e)
+        {
+            uxLayoutGridvewMappingPairs.EditIndex = -1;
+            SetGridView();
+        }
+
+        protected void uxFieldModule_OnSelectedIndexChanged(object sender, EventArgs e)
+        {
+            SetGridView();
+        }
+
+        protected void uxFieldMappedValue_OnTextChanged(object sender, EventArgs e)
+        {
+            int rowindex = uxLayoutGridvewMappingPairs.EditIndex;
+            GridViewRow row = uxLayoutGridvewMappingPairs.Rows[rowindex];
+            string lsColumName = row.Cells[0].Text;
+            string sysaRioProperty = lsColumName;
+
+            var lsTextBox = (TextBox)row.FindControl("uxFieldMappedValue");
+            string adsColumn = lsTextBox.Text.Trim();
+            ViewStateSet(row.Cells[0].Text, adsColumn);
+        }
+        #endregion Events
+    }
+}

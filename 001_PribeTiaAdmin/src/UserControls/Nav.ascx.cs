@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+
+namespace PribeTia.Admin.UserControls
+{
+public partial class Nav : System.Web.UI.UserControl
+{
+    public string[] Locations { get; set; }
+    public string un { get; set; }
+    public bool IsSuperAdmin { get; set; }
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        CheckSession();
+    }
+
+    /// <summary>
+    /// Confrim if User has access and select the nav to load
+    /// </summary>
+    protected void CheckSession()
+    {
+        CheckSessionUserName();
+        CheckLocations();
+        ChooseNav();
+    }
+
+    /// <summary>
+    /// check username of person logged in.
+    /// </summary>
+    protected void CheckSessionUserName()
+    {
+        //Get username from session and link to login page
+        if (!string.IsNullOrEmpty(Session["Username"] as string))
+        {
+            //Set property of User
+            un = Session["Username"].ToString();
+            string linkLogOut = "<a href='../Login.aspx' title='Log Out'>" + un + "</a>";
+            uxCommandUserName.Text = linkLogOut;
+
+            //Is user Super Admin to get more menu options
+            IsSuperAdmin = (un == "SuperAdmin" ? true : false);
+        }
+        else //No user set. Link back to login page
+        {
+            string linkLogin = "<a href='../Login.aspx' title='Log In'>Log In</a>";
+            uxCommandUserName.Text = linkLogin;
+        }
+    }
+    /// <summary>
+    /// Check if Location avalsabe in session to load list of location defines. if not found it will redirect to login page.
+    /// </summary>
+    protected void CheckLocations()
+    {
+        //Get locations from session
+        if (!string.IsNullOrEmpty(Session["Locations"] as string))
+        {
+            String locationString = Session["Locations"].ToString();
+            //Load string into an array so that we check if yes or no we need to show location on nav
+            Locations = locationString.Split(',');
+
+            //Show in left nav which locations user has right now.
+            uxLabelLocations.Text = locationString;
+        }
+        else
+        {
+            //Go to login page if there is no location information in the session.
+            Response.Redirect("/Login.aspx");
+        }
+
+    }
+    /// <summary>
+    /// Show the nav of the s
+    /// </summary>
+    protected void ChooseNav()
+    {
+        //if admin show extra nav fo advanced users.
+        if (IsSuperAdmin)
+        {
+            adminOnly.Visible = true;
+        }
+    }
+
+
+}
+}
