@@ -37,7 +37,7 @@ namespace PribeTia
                 ApplicationVersion = AssemblyName.GetAssemblyName(thisAssembly.Location).Version;
         }
 
-        public static BasicResponse Request(string resourceUri, HttpMethod method, object messageBody)
+        public static BasicResponse Request(string resourceUri, HttpMethod method, object messageBody = null)
         {
             return Request<object>(resourceUri, method, messageBody);
         }

@@ -14,6 +14,33 @@ namespace PribeTia
         HistoricRecord = 4
     }
 
+    /// <summary>
+    /// The lab API version that goes out in the x-api-version header.
+    /// </summary>
+    public class ApiVersion
+    {
+        private readonly string _version;
+
+        public ApiVersion(string version)
+        {
+            _version = version;
+        }
+
+        public override string ToString()
+        {
+            return _version;
+        }
+    }
+
+    /// <summary>
+    /// The lab service's StatusCode values that the engine tells apart.
+    /// </summary>
+    public static class StatusCode
+    {
+        public const int Success = 0;
+        public const int Informational = 3;
+    }
+
     public static class Definitions
     {
         /// <summary>

@@ -534,7 +534,7 @@ namespace TelmeNix
         /// </summary>
         /// <param name="operand">The value that should be cast to a Date.</param>
         /// <returns>The Date representation of the value or <see cref="DateTime.MinValue"/> if the value is null or cannot be parsed.</returns>
-        public static DateTime ToDateTime(object operand)
+        public static DateTime ToDateTime(this object operand)
         {
             // The fallback DateTime.MinValue is non-null, so Value never throws. Unparseable text
             // yields MinValue.
@@ -772,7 +772,7 @@ namespace TelmeNix
         /// </summary>
         /// <param name="operand">The value that should be cast to a TimeSpan.</param>
         /// <returns>The TimeSpan representation of the value or <see cref="TimeSpan.MinValue"/> if the value is null or cannot be parsed.</returns>
-        public static TimeSpan ToTimeSpan(object operand)
+        public static TimeSpan ToTimeSpan(this object operand)
         {
             // The fallback TimeSpan.MinValue is non-null, so Value never throws.
             return ToNullableTimeSpan(operand, TimeSpan.MinValue).Value;
@@ -838,7 +838,7 @@ namespace TelmeNix
         /// </summary>
         /// <param name="operand">The value that should be cast to a boolean.</param>
         /// <returns>The boolean representation of the value or false if the value is empty.</returns>
-        public static bool ToBoolean(object operand)
+        public static bool ToBoolean(this object operand)
         {
             // Null, DBNull and blank text all give false.
             return ToNullableBoolean(operand, false).Value;
@@ -1011,7 +1011,7 @@ namespace TelmeNix
         /// </summary>
         /// <param name="operand">The value that should be cast to an int.</param>
         /// <returns>The int representation of the value or 0 if the value is empty.</returns>
-        public static int ToInt32(object operand)
+        public static int ToInt32(this object operand)
         {
             return ToNullableInt32(operand, new int?(0)).Value;
         }

@@ -11,7 +11,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Microsoft.Win32;
-using TelmeNix.Configuration;
 using PribeTia.Models;
 
 namespace PribeTia.Admin.DevTools

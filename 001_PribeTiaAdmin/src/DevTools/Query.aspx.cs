@@ -1,6 +1,4 @@
 using TelmeNix.Data.Odbc;
-using TelmeNix.Diagnostics;
-using TelmeNix.Web;
 using System;
 using System.Data.Odbc;
 using System.Text.RegularExpressions;
@@ -69,7 +67,7 @@ namespace PribeTia.Admin.DevTools
             try
             {
                 this.ValidateQuery();
-                rowCount = TelmeNix.Data.Odbc.Connector.ExecuteScalar<int>(DbConfiguration.TorrivelDsnConnectionString, this.CountQuery);
+                rowCount = TelmeNix.Data.Odbc.Connector.ExecuteScalar<int>(DbConfiguration.CompulinkDsnConnectionString, this.CountQuery);
             }
             catch (Exception excp)
             {
@@ -87,7 +85,7 @@ namespace PribeTia.Admin.DevTools
             try
             {
                 this.ValidateQuery();
-                resultDt = TelmeNix.Data.Odbc.Connector.GetDataTable(DbConfiguration.TorrivelDsnConnectionString, this.RawQuery);
+                resultDt = TelmeNix.Data.Odbc.Connector.GetDataTable(DbConfiguration.CompulinkDsnConnectionString, this.RawQuery);
                 this.SetRowCount();
             }
             catch (Exception excp)

@@ -6,10 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Web.UI.WebControls;
-using PribeTia.Constants;
 using PribeTia.Data.Sybase;
 using PribeTia.ControlService;
-using TelmeNix.Diagnostics;
 using PribeTia.Data;
 using SysaRio.Api.DataTransfer;
 using DBNull = TelmeNix.DBNull;
@@ -59,7 +57,7 @@ namespace PribeTia.Admin.Methods
 
             if (dInfo.Exists)
             {
-                using (TelmeNix.Data.Odbc.Connector connector = new TelmeNix.Data.Odbc.Connector(DbConfiguration.TorrivelDsnConnectionString))
+                using (TelmeNix.Data.Odbc.Connector connector = new TelmeNix.Data.Odbc.Connector(DbConfiguration.CompulinkDsnConnectionString))
                 {
                     FileInfo fInfo = new FileInfo(config.DataDirectory + "\\LOCATION_STATE");
                     StringBuilder sb = new StringBuilder(1024);

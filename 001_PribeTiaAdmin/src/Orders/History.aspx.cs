@@ -110,9 +110,9 @@ namespace PribeTia.Admin.Orders
             }
 
             var allListItems = uxFieldVisibilityOptions.Items.OfType<ListItem>();
-            var visibleSuccesses = allListItems.Where(l => l.Value == ProcessingState.InQueue.ToString()).Single().Selected;
+            var visibleSuccesses = allListItems.Where(l => l.Value == ProcessingState.Success.ToString()).Single().Selected;
             var visibleErrors = allListItems.Where(l => l.Value == ProcessingState.Error.ToString()).Single().Selected;
-            var visibleHistory = allListItems.Where(l => l.Value == ProcessingState.ErrorCorrected.ToString()).Single().Selected;
+            var visibleHistory = allListItems.Where(l => l.Value == ProcessingState.HistoricRecord.ToString()).Single().Selected;
             
             using (var inputSqlConnector
                 = new TelmeNix.Data.Odbc.Connector(DbConfiguration.CompulinkDsnConnectionString))
@@ -244,12 +244,12 @@ namespace PribeTia.Admin.Orders
 
                         switch (processData.SelectToken("ProcessingStateId").Value<int>().ToEnum<ProcessingState>())
                         {
-                            case ProcessingState.InQueue:
-                            case ProcessingState.Processing:
+                            case ProcessingState.MarkedForPickup:
+                            case ProcessingState.Transmitting:
                                 resend.Enabled = false;
                                 break;
 
-                            case ProcessingState.Sent:
+                            case ProcessingState.Success:
                                 var created = processData.SelectToken("DateCreated").Value<DateTime>();
                                 resend.Enabled =
                                     created.Subtract(DateTimeOffset.UtcNow.UtcDateTime).TotalMinutes < -10;

@@ -110,7 +110,7 @@ namespace PribeTia.Admin.Setup
         // is shown instead of an empty field; the save handler reverses this mapping.
         uxFieldApiVersion.Text = string.IsNullOrWhiteSpace(configuration.ApiVersion) ? ApiConnector.RequestedApiVersion.ToString() : configuration.ApiVersion;
 
-        uxFieldDsnName.Text = configuration.CompulinkDsnName;
+        uxFieldDsnName.Text = configuration.TorrivelDsnName;
 
         System.Web.UI.WebControls.ListItem item = uxFieldLogExceptions.Items.FindByValue(configuration.LogExceptions.ToString());
         if (item != null)
@@ -257,7 +257,7 @@ namespace PribeTia.Admin.Setup
         // configuration following that default rather than pinning one version.
         configuration.ApiVersion = string.IsNullOrWhiteSpace(apiVersion) || (apiVersion == ApiConnector.RequestedApiVersion.ToString()) ? null : uxFieldApiVersion.Text.Trim();
 
-        configuration.CompulinkDsnName = uxFieldDsnName.Text.Trim();
+        configuration.TorrivelDsnName = uxFieldDsnName.Text.Trim();
 
         bool boolValue = DBNull.ToBoolean(uxFieldLogExceptions.SelectedValue);
         configuration.LogExceptions = boolValue;

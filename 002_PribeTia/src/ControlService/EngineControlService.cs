@@ -23,19 +23,19 @@ namespace PribeTia.ControlService {
         
         [System.ServiceModel.OperationContractAttribute(Action="net.pipe://PribeTia/ControlService/EngineControlService/SetConfiguration", ReplyAction="net.pipe://PribeTia/ControlService/EngineControlService/SetConfigurationResp" +
             "onse")]
-        void SetConfiguration(PribeTia.SellazaControls.EngineConfiguration configuration);
+        void SetConfiguration(PribeTia.ControlService.EngineConfiguration configuration);
         
         [System.ServiceModel.OperationContractAttribute(Action="net.pipe://PribeTia/ControlService/EngineControlService/SetConfiguration", ReplyAction="net.pipe://PribeTia/ControlService/EngineControlService/SetConfigurationResp" +
             "onse")]
-        System.Threading.Tasks.Task SetConfigurationAsync(PribeTia.SellazaControls.EngineConfiguration configuration);
+        System.Threading.Tasks.Task SetConfigurationAsync(PribeTia.ControlService.EngineConfiguration configuration);
         
         [System.ServiceModel.OperationContractAttribute(Action="net.pipe://PribeTia/ControlService/EngineControlService/GetConfiguration", ReplyAction="net.pipe://PribeTia/ControlService/EngineControlService/GetConfigurationRes" +
             "ponse")]
-        PribeTia.SellazaControls.EngineConfiguration GetConfiguration();
+        PribeTia.ControlService.EngineConfiguration GetConfiguration();
         
         [System.ServiceModel.OperationContractAttribute(Action="net.pipe://PribeTia/ControlService/EngineControlService/GetConfiguration", ReplyAction="net.pipe://PribeTia/ControlService/EngineControlService/GetConfigurationRes" +
             "ponse")]
-        System.Threading.Tasks.Task<PribeTia.SellazaControls.EngineConfiguration> GetConfigurationAsync();
+        System.Threading.Tasks.Task<PribeTia.ControlService.EngineConfiguration> GetConfigurationAsync();
         
         [System.ServiceModel.OperationContractAttribute(Action="net.pipe://PribeTia/ControlService/EngineControlService/RestartAdmin", ReplyAction="net.pipe://PribeTia/ControlService/EngineControlService/RestartAdminResp" +
             "onse")]

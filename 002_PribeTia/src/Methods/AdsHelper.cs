@@ -13,7 +13,7 @@ namespace PribeTia.Methods
     {
         public object FullRestResponse { get; set; }
 
-        public object ParsedResult { get; set; }
+        public dynamic ParsedResult { get; set; }
     }
 
     /// <summary>

@@ -75,7 +75,7 @@ namespace PribeTia.Methods
             DirectoryInfo di = new DirectoryInfo(config.DataDirectory);
             if (di.Exists == true)
             {               
-                using (var con = new TelmeNix.Data.Odbc.Connector(DbConfiguration.TorrivelDsnConnectionString))
+                using (var con = new TelmeNix.Data.Odbc.Connector(DbConfiguration.CompulinkDsnConnectionString))
                 {
                     FileInfo fi = new FileInfo(config.DataDirectory + "\\LOCATION_STATE");
                     StringBuilder sql = new StringBuilder(1024);

@@ -357,7 +357,7 @@ namespace PribeTia.Models
             sql.AppendLine("values");
             sql.AppendLine("(");
             sql.AppendLine($"	{lensUnique},");
-            sql.AppendLine($"	{(int)ProcessingState.New},");
+            sql.AppendLine($"	{(int)ProcessingState.MarkedForPickup},");
             sql.AppendLine($"	'',");
             sql.AppendLine($"	'{DateTimeOffset.UtcNow.UtcDateTime:MM/dd/yyyy}',");
             sql.AppendLine($"	'{DateTimeOffset.UtcNow.UtcDateTime:HH:mm:ss}'");

@@ -361,7 +361,7 @@ namespace PribeTia.Models
         {
             BasicResponse<int> bRespPr = null;
 
-            bRespPr = ApiConnector.Request<int>("Prescriptions/", method: HttpMethod.Post, body: pr);
+            bRespPr = ApiConnector.Request<int>("Prescriptions/", method: HttpMethod.Post, messageBody: pr);
             int prId = bRespPr.Result;
 
             return prId;

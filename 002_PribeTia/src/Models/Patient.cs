@@ -52,8 +52,8 @@ namespace PribeTia.Models
                 DateOfBirth = DBNull.ToNullableDateTime(currentPat[mapperPat.Columns.FirstOrDefault(t => t.Key == "DateOfBirth")?.Value]) ?? DateTime.Now,
                 Email = DBNull.ToString(currentPat[mapperPat.Columns.FirstOrDefault(t => t.Key == "Email")?.Value]),
                 PatientAddress = Address.BuildAddress(address1, "", city, state, zip),
-                HomePhone = Phone.LoadPhone(PhoneType.Home, homePhone),
-                CellPhone = Phone.LoadPhone(PhoneType.Cell, cellPhone)
+                HomePhone = PribeTia.Models.Phone.LoadPhone(PhoneType.Home, homePhone),
+                CellPhone = PribeTia.Models.Phone.LoadPhone(PhoneType.Cell, cellPhone)
             };
 
             Patient p = patient;

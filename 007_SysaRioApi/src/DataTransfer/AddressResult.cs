@@ -1,5 +1,4 @@
 using TelmeNix;
-using TelmeNix.Mathematics;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -47,7 +47,7 @@ namespace PribeTia.Data.Sybase
             get
             {
                 var csBuilder = new OdbcConnectionStringBuilder();
-                csBuilder.Dsn = EngineConfiguration.CompulinkDsnName;
+                csBuilder.Dsn = EngineConfiguration.TorrivelDsnName;
                 return csBuilder.ToString();
             }
         }
@@ -57,7 +57,7 @@ namespace PribeTia.Data.Sybase
             {
                 var csBuilder = new OdbcConnectionStringBuilder();
                 // The DBF DSN name is the configured DSN name followed by " DBF".
-                csBuilder.Dsn = EngineConfiguration.CompulinkDsnName + " DBF";
+                csBuilder.Dsn = EngineConfiguration.TorrivelDsnName + " DBF";
                 return csBuilder.ToString();
             }
         }
@@ -87,7 +87,7 @@ namespace PribeTia.Data.Sybase
                             {
                                 // Reads the DSN entry under HKLM ODBC.INI. Under a 32-bit process
                                 // on a 64-bit OS, registry redirection changes which hive is read.
-                                var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\" + EngineConfiguration.CompulinkDsnName);
+                                var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\" + EngineConfiguration.TorrivelDsnName);
                                 if (key != null)
                                 {
                                     var info = new FileInfo((string)key.GetValue("DataDirectory"));

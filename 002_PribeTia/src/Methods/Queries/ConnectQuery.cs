@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Text;
-using PribeTia.Methods.Utilities;
 using System.ServiceModel;
 using PribeTia.ControlService;
 using Newtonsoft.Json;
