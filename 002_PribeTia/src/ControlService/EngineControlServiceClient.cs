@@ -12,6 +12,7 @@ namespace PribeTia.ControlService
         public static EngineControlServiceClient Create() {
             var endpointAddress = new System.ServiceModel.EndpointAddress("net.pipe://localhost/PribeTia/ControlService/");
             System.ServiceModel.NetNamedPipeBinding binding = new System.ServiceModel.NetNamedPipeBinding();
+            binding.TransferMode = System.ServiceModel.TransferMode.Streamed;
 
             return new EngineControlServiceClient(binding, endpointAddress);
         }
@@ -40,9 +41,28 @@ namespace PribeTia.ControlService
         {
         }
 
+        /// <summary>
+        /// Mono's named-pipe listener resets a connection that arrives while it replaces its pipe
+        /// instance, before the call is read, so such a call is made again.
+        /// </summary>
+        private static T Retry<T>(System.Func<T> call)
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    return call();
+                }
+                catch (System.IO.IOException) when (attempt < 10)
+                {
+                    System.Threading.Thread.Sleep(20 * attempt);
+                }
+            }
+        }
+
         public void EnableOrderProcessing(bool enabled)
         {
-            base.Channel.EnableOrderProcessing(enabled);
+            Retry(() => { base.Channel.EnableOrderProcessing(enabled); return 0; });
         }
 
         public System.Threading.Tasks.Task EnableOrderProcessingAsync(bool enabled)
@@ -52,7 +72,7 @@ namespace PribeTia.ControlService
 
         public void PauseOrderProcessing(bool pause)
         {
-            base.Channel.PauseOrderProcessing(pause);
+            Retry(() => { base.Channel.PauseOrderProcessing(pause); return 0; });
         }
 
         public System.Threading.Tasks.Task PauseOrderProcessingAsync(bool pause)
@@ -62,7 +82,7 @@ namespace PribeTia.ControlService
 
         public void SetConfiguration(PribeTia.ControlService.EngineConfiguration configuration)
         {
-            base.Channel.SetConfiguration(configuration);
+            Retry(() => { base.Channel.SetConfiguration(configuration); return 0; });
         }
 
         public System.Threading.Tasks.Task SetConfigurationAsync(PribeTia.ControlService.EngineConfiguration configuration)
@@ -76,7 +96,7 @@ namespace PribeTia.ControlService
         /// </summary>
         public PribeTia.ControlService.EngineConfiguration GetConfiguration()
         {
-            return base.Channel.GetConfiguration();
+            return Retry(() => base.Channel.GetConfiguration());
         }
 
         public System.Threading.Tasks.Task<PribeTia.ControlService.EngineConfiguration> GetConfigurationAsync()
@@ -86,7 +106,7 @@ namespace PribeTia.ControlService
 
         public void RestartAdmin()
         {
-            base.Channel.RestartAdmin();
+            Retry(() => { base.Channel.RestartAdmin(); return 0; });
         }
 
         public System.Threading.Tasks.Task RestartAdminAsync()
