@@ -50,14 +50,14 @@ namespace PribeTia.Models
                 case "OS": linePrefix = "L"; break;
             }
 
-            var productName = DBNull.ToString(o[linePrefix + "_NAME"].Trim());
+            var productName = DBNull.ToString(o[linePrefix + "_NAME"]).Trim();
 
             // A box count that cannot be read as a number becomes 0, and such a line is later
             // skipped when order lines are posted.
             int quantity;
             try
             {
-                quantity = o[linePrefix + "_BOXES"].Trim();
+                quantity = DBNull.ToInt32(DBNull.ToString(o[linePrefix + "_BOXES"]).Trim());
             }
             catch
             {
@@ -72,14 +72,14 @@ namespace PribeTia.Models
                 ol.Oculus = oculus;
                 ol.ProductName = DBNull.ToString(o[linePrefix + "_NAME"], (string)null).Trim();
                 ol.Quantity = quantity;
-                ol.BaseCurve = DBNull.ToNullableDecimal(o[linePrefix + "_BC"].Trim());
-                ol.Diameter = DBNull.ToNullableDecimal(o[linePrefix + "_DIA"].Trim());
-                ol.Sphere = DBNull.ToNullableDecimal(o[linePrefix + "_POWER"].Trim());
-                ol.Cylinder = DBNull.ToNullableDecimal(o[linePrefix + "_CYL"].Trim());
-                ol.Axis = DBNull.ToNullableInt32(o[linePrefix + "_AXIS"].Trim());
-                ol.AddPowerValue = DBNull.ToString(o[linePrefix + "_ADD"].Trim());
-                ol.MultiFocalName = string.IsNullOrWhiteSpace(DBNull.ToString(o[linePrefix + "_ADDDESC"].Trim())) ? null : DBNull.ToString(o[linePrefix + "_ADDDESC"].Trim());
-                ol.Color = string.IsNullOrWhiteSpace(DBNull.ToString(o[linePrefix + "_ADDDESC_COLOR"].Trim())) ? null : DBNull.ToString(o[linePrefix + "_COLOR"].Trim());
+                ol.BaseCurve = DBNull.ToNullableDecimal(DBNull.ToString(o[linePrefix + "_BC"]).Trim());
+                ol.Diameter = DBNull.ToNullableDecimal(DBNull.ToString(o[linePrefix + "_DIA"]).Trim());
+                ol.Sphere = DBNull.ToNullableDecimal(DBNull.ToString(o[linePrefix + "_POWER"]).Trim());
+                ol.Cylinder = DBNull.ToNullableDecimal(DBNull.ToString(o[linePrefix + "_CYL"]).Trim());
+                ol.Axis = DBNull.ToNullableInt32(DBNull.ToString(o[linePrefix + "_AXIS"]).Trim());
+                ol.AddPowerValue = DBNull.ToString(o[linePrefix + "_ADD"]).Trim();
+                ol.MultiFocalName = string.IsNullOrWhiteSpace(DBNull.ToString(o[linePrefix + "_ADDDESC"]).Trim()) ? null : DBNull.ToString(o[linePrefix + "_ADDDESC"]).Trim();
+                ol.Color = string.IsNullOrWhiteSpace(DBNull.ToString(o[linePrefix + "_COLOR"]).Trim()) ? null : DBNull.ToString(o[linePrefix + "_COLOR"]).Trim();
 
                 // The product name is URL-encoded because it goes into the query string as is.
                 ol.ConfigurationRangesResponse = ApiConnector.Request<ConfigurationRanges>("ProductConfigurations/Ranges/?myId=" + HttpUtility.UrlEncode(ol.ProductName));
