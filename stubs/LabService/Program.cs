@@ -73,13 +73,15 @@ namespace LabService
             }
         }
 
+        /// <summary>As the contract says, only StatusCode is always sent; empty members are left out.</summary>
         private static JObject Envelope(int statusCode, string group, string message, JToken result, params object[] details)
         {
-            return new JObject
-            {
-                { "StatusCode", statusCode }, { "StatusGroup", group }, { "Message", message },
-                { "Result", result ?? JValue.CreateNull() }, { "Details", details.Length == 0 ? null : new JArray(details) },
-            };
+            var envelope = new JObject { { "StatusCode", statusCode } };
+            if (group != null) envelope["StatusGroup"] = group;
+            if (message != null) envelope["Message"] = message;
+            if (result != null) envelope["Result"] = result;
+            if (details.Length > 0) envelope["Details"] = new JArray(details);
+            return envelope;
         }
 
         private static JObject NotFound(string what)
