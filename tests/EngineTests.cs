@@ -38,7 +38,6 @@ namespace PribeTia.Tests
         [Fact]
         public void CreateScriptsMakeTheSevenTablesInANewDirectory()
         {
-            var configuration = _run.Control.GetConfiguration();
             string connection = string.Format("Data Source={0};ServerType=Remote;", _run.Run + "/fresh/");
             using (var connector = new Connector(connection))
             {
