@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Web;
+using System.Web.Configuration;
 using System.Web.Hosting;
 
 namespace AdminHost
@@ -20,7 +21,7 @@ namespace AdminHost
         public static void Start(string siteDirectory, int port, bool allAddresses)
         {
             if (_bridge == null)
-                _bridge = (Bridge)ApplicationHost.CreateApplicationHost(typeof(Bridge), "/", Path.GetFullPath(siteDirectory));
+                _bridge = (Bridge)ApplicationHost.CreateApplicationHost(typeof(Bridge), "/", Path.GetFullPath(siteDirectory).TrimEnd('/') + "/");
             var listener = new HttpListener();
             listener.Prefixes.Add(string.Format("http://{0}:{1}/", allAddresses ? "*" : "127.0.0.1", port));
             listener.Start();
@@ -94,6 +95,23 @@ namespace AdminHost
             public byte[] Body;
         }
 
+        public Bridge()
+        {
+            HttpCapabilitiesBase.BrowserCapabilitiesProvider = new BrowserCapabilities();
+        }
+
+        /// <summary>
+        /// Mono's default provider copies only the capabilities of what App_Browsers defines and
+        /// drops its control adapters; this one hands that result on whole.
+        /// </summary>
+        private class BrowserCapabilities : HttpCapabilitiesProvider
+        {
+            public override HttpBrowserCapabilities GetBrowserCapabilities(HttpRequest request)
+            {
+                return (HttpBrowserCapabilities)HttpCapabilitiesBase.GetConfigCapabilities(null, request);
+            }
+        }
+
         public override object InitializeLifetimeService()
         {
             return null;
@@ -111,6 +129,7 @@ namespace AdminHost
     internal class Worker : SimpleWorkerRequest
     {
         private readonly string _verb;
+        private readonly string _page;
         private readonly Dictionary<string, string> _headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly byte[] _body;
         private readonly string _remoteAddress;
@@ -124,6 +143,7 @@ namespace AdminHost
             : base(page, query, TextWriter.Null)
         {
             _verb = verb;
+            _page = "/" + page;
             for (int i = 0; i < headers.Length; i += 2)
                 _headers[headers[i]] = headers[i + 1];
             _body = body;
@@ -132,6 +152,11 @@ namespace AdminHost
         }
 
         public override string GetHttpVerbName() { return _verb; }
+        // The base class takes all after the page's first folder as path info.
+        public override string GetUriPath() { return _page; }
+        public override string GetFilePath() { return _page; }
+        public override string GetPathInfo() { return string.Empty; }
+        public override string GetFilePathTranslated() { return Path.Combine(GetAppPathTranslated(), _page.TrimStart('/')); }
         public override string GetRemoteAddress() { return _remoteAddress; }
         public override int GetLocalPort() { return _localPort; }
         public override string GetServerName() { return "127.0.0.1"; }
