@@ -37,7 +37,7 @@ namespace PribeTia
                 try
                 {
                     EngineConfiguration configuration = control.GetConfiguration();
-                    if (configuration.EnableOrderProcessing && !configuration.PauseOrderProcessing)
+                    if (configuration.EnableOrderProcessing && !configuration.PauseOrderProcessing && control.Marking.IsCompleted)
                         ProcessWaitingOrders(configuration);
                 }
                 catch (Exception ex)

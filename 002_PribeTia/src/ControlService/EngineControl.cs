@@ -42,9 +42,11 @@ namespace PribeTia.ControlService
         }
 
         /// <summary>
-        /// Mono's named-pipe listener takes the next call only after this one returns, and marking
-        /// the orders calls back into this service, so the change completes after the call.
+        /// The marking of the waiting orders that the last switch-on started; the engine sends
+        /// nothing until it has completed.
         /// </summary>
+        public Task Marking { get; private set; } = Task.FromResult(true);
+
         public void EnableOrderProcessing(bool enabled)
         {
             EnableOrderProcessingAsync(enabled);
@@ -52,42 +54,47 @@ namespace PribeTia.ControlService
 
         /// <summary>
         /// Switching processing on first marks every order that is waiting HistoricRecord, so that
-        /// orders from before the switch are not sent.
+        /// orders from before the switch are not sent. The setting changes at once; the marking
+        /// completes after the call.
         /// </summary>
         public Task EnableOrderProcessingAsync(bool enabled)
         {
+            EngineConfiguration configuration = GetConfiguration();
+            if (enabled && !configuration.EnableOrderProcessing)
+                Marking = MarkWaitingOrders(configuration);
+            configuration.EnableOrderProcessing = enabled;
+            SetConfiguration(configuration);
+            return Marking;
+        }
+
+        private Task MarkWaitingOrders(EngineConfiguration configuration)
+        {
             var done = new TaskCompletionSource<bool>();
-            // A thread of its own: Mono names pool threads, and the log's thread column must stay
-            // a number for LogFile.
+            // A thread of its own: the marking calls back into this service, whose Mono named-pipe
+            // listener takes the next call only after this one returns; and Mono names pool
+            // threads, while the log's thread column must stay a number for LogFile.
             new System.Threading.Thread(() =>
             {
                 try
                 {
-                    ChangeOrderProcessing(enabled);
+                    foreach (DataRow row in WaitingOrders(configuration).Rows)
+                    {
+                        int lensUnique = TelmeNix.DBNull.ToInt32(row["LENSUNIQUE"]);
+                        Order.MarkedForPickup(lensUnique);
+                        Order.SetOrderState(Order.GetStateId(lensUnique), ProcessingState.HistoricRecord, string.Empty);
+                    }
                     done.SetResult(true);
                 }
                 catch (Exception ex)
                 {
+                    // Unmarked orders must not be sent, so processing goes off again.
+                    EngineConfiguration current = GetConfiguration();
+                    current.EnableOrderProcessing = false;
+                    SetConfiguration(current);
                     done.SetException(ex);
                 }
             }).Start();
             return done.Task;
-        }
-
-        private void ChangeOrderProcessing(bool enabled)
-        {
-            EngineConfiguration configuration = GetConfiguration();
-            if (enabled && !configuration.EnableOrderProcessing)
-            {
-                foreach (DataRow row in WaitingOrders(configuration).Rows)
-                {
-                    int lensUnique = TelmeNix.DBNull.ToInt32(row["LENSUNIQUE"]);
-                    Order.MarkedForPickup(lensUnique);
-                    Order.SetOrderState(Order.GetStateId(lensUnique), ProcessingState.HistoricRecord, string.Empty);
-                }
-            }
-            configuration.EnableOrderProcessing = enabled;
-            SetConfiguration(configuration);
         }
 
         public void PauseOrderProcessing(bool pause)
