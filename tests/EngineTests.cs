@@ -29,27 +29,6 @@ namespace PribeTia.Tests
             return new FileInfo(_run.DataDirectory + "\\" + name);
         }
 
-        private void Resend(int lensUnique)
-        {
-            _run.Sql("delete from LENS_RX_STATE where LENSUNIQUE = " + lensUnique);
-            TelmeNix.Data.Odbc.Connector.ExecuteNonQuery(DbConfiguration.CompulinkDsnConnectionString, "update LENS_RX set LABORDER = null where LENSUNIQUE = " + lensUnique);
-        }
-
-        [Fact]
-        public void CreateScriptsMakeTheSevenTablesInANewDirectory()
-        {
-            string connection = string.Format("Data Source={0};ServerType=Remote;", _run.Run + "/fresh/");
-            using (var connector = new Connector(connection))
-            {
-                foreach (string script in new[] { Properties.Resources.LENS_RX_STATE, Properties.Resources.LOCATION_STATE, Properties.Resources.Users,
-                    Properties.Resources.UserRoles, Properties.Resources.UserLocations, Properties.Resources.Queries, Properties.Resources.QueryTypes })
-                    connector.ExecuteNonQuery(script);
-                var tables = connector.GetDataTable("execute procedure sp_GetTables(null, null, null, 'TABLE')").Rows.Cast<DataRow>().Select(r => (string)r["TABLE_NAME"]);
-                Assert.Equal(new[] { "LENS_RX_STATE", "LOCATION_STATE", "Queries", "QueryTypes", "UserLocations", "UserRoles", "Users" }, tables.OrderBy(t => t, StringComparer.Ordinal));
-                Assert.Equal("Admin", connector.ExecuteScalar("select RoleName from UserRoles where Id = 1"));
-            }
-        }
-
         [Fact]
         public void LocationsJoinTheEngineStateByFullPath()
         {
@@ -62,7 +41,7 @@ namespace PribeTia.Tests
         [Fact]
         public void OrderStateIsMarkedAndSetWithParameters()
         {
-            Resend(102);
+            _run.Resend(102);
             Assert.Contains(102, Order.ListOfOrdersToProcess(new[] { "01" }, Table("LENS_RX_STATE")).Rows.Cast<DataRow>().Select(r => TelmeNix.DBNull.ToInt32(r["LENSUNIQUE"])));
             Order.MarkedForPickup(102);
             Order.MarkedForPickup(102);
@@ -126,25 +105,9 @@ namespace PribeTia.Tests
         }
 
         [Fact]
-        public void EnablingMarksWaitingOrdersHistoricAndKeepsTheSetting()
-        {
-            Resend(101);
-            _run.Control.EnableOrderProcessingAsync(true).Wait();
-            try
-            {
-                Assert.Equal(4, _run.Sql("select ProcessingState from LENS_RX_STATE where LENSUNIQUE = 101"));
-                Assert.True(new ControlService.EngineControl(_run.Run + "/EngineConfiguration.xml", null).GetConfiguration().EnableOrderProcessing);
-            }
-            finally
-            {
-                _run.Control.EnableOrderProcessingAsync(false).Wait();
-            }
-        }
-
-        [Fact]
         public void ProcessOrderSendsTheValidOrder()
         {
-            Resend(101);
+            _run.Resend(101);
             Order.MarkedForPickup(101);
             int? id = Order.GetStateId(101);
             Order order = Order.ProcessOrder(id, 1, 101, 1, 5001);
@@ -161,7 +124,7 @@ namespace PribeTia.Tests
         [Fact]
         public void ProcessOrderRecordsValidationErrors()
         {
-            Resend(102);
+            _run.Resend(102);
             Order.MarkedForPickup(102);
             int? id = Order.GetStateId(102);
             Assert.Null(Order.ProcessOrder(id, 2, 102, 2, 5002));

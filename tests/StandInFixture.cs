@@ -42,8 +42,11 @@ namespace PribeTia.Tests
                 Start(root + "/stubs/AdsRestApi/bin/Debug/net48/AdsRestApi.exe", "http://127.0.0.1:18092/ads/ " + database + " adsuser adspass"),
                 Start(root + "/stubs/LabService/bin/Debug/net48/LabService.exe", "http://127.0.0.1:18091/api/ " + root + "/stubs/LabService/seed.json " + ApiKey),
             };
+            AdminHost.WebServer.Start(root + "/001_PribeTiaAdmin/src", SitePort, false);
             System.Threading.Thread.Sleep(2000);
         }
+
+        public const int SitePort = 18090;
 
         private static void Execute(string program, string arguments, string input)
         {
@@ -70,8 +73,16 @@ namespace PribeTia.Tests
             return Data.Sybase.Connector.ExecuteScalar(Data.Sybase.DbConfiguration.PribeTiaConnectionString, sql);
         }
 
+        /// <summary>Does what History's Resend does to an order.</summary>
+        public void Resend(int lensUnique)
+        {
+            Sql("delete from LENS_RX_STATE where LENSUNIQUE = " + lensUnique);
+            TelmeNix.Data.Odbc.Connector.ExecuteNonQuery(Data.Sybase.DbConfiguration.CompulinkDsnConnectionString, "update LENS_RX set LABORDER = null where LENSUNIQUE = " + lensUnique);
+        }
+
         public void Dispose()
         {
+            AdminHost.WebServer.Stop();
             foreach (Process process in _standIns)
                 process.Kill();
             _host.Close();
