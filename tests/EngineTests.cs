@@ -107,11 +107,22 @@ namespace PribeTia.Tests
         [Fact]
         public void ProcessOrderSendsTheValidOrder()
         {
-            _run.Resend(101);
-            Order.MarkedForPickup(101);
-            int? id = Order.GetStateId(101);
-            Order order = Order.ProcessOrder(id, 1, 101, 1, 5001);
-            Assert.NotNull(order);
+            // Sent twice: the second order reuses the patient's shipping address and leaves its lines as they were.
+            Order order = null;
+            int? id = null;
+            var shipTo = new List<int>();
+            for (int i = 0; i < 2; i++)
+            {
+                _run.Resend(101);
+                Order.MarkedForPickup(101);
+                id = Order.GetStateId(101);
+                order = Order.ProcessOrder(id, 1, 101, 1, 5001);
+                Assert.NotNull(order);
+                shipTo.Add((int)ApiConnector.Request<JObject>("OrderHeaders/" + order.NewOrderId + "/").Result["ShipToAddressId"]);
+            }
+            Assert.Equal(shipTo[0], shipTo[1]);
+            var lines = ApiConnector.Request<JObject>("Addresses/" + shipTo[0] + "/").Result["Lines"].Select(l => (string)l);
+            Assert.Equal(lines.Distinct(), lines);
             Assert.Equal(0, _run.Sql("select ProcessingState from LENS_RX_STATE where Id = " + id));
             Assert.Equal(order.NewOrderId.ToString(), TelmeNix.Data.Odbc.Connector.ExecuteScalar(DbConfiguration.CompulinkDsnConnectionString, "select LABORDER from LENS_RX where LENSUNIQUE = 101"));
             var held = ApiConnector.Request<JObject>("Held/").Result;

@@ -161,7 +161,8 @@ namespace LabService
                     else if (posted != null)
                     {
                         posted.Remove("Id");
-                        record.Merge(posted);
+                        // A PUT replaces the record's values, arrays included.
+                        record.Merge(posted, new JsonMergeSettings { MergeArrayHandling = method == "PUT" ? MergeArrayHandling.Replace : MergeArrayHandling.Concat });
                     }
                     return Envelope(0, null, null, record["Id"]);
             }
