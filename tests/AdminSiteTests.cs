@@ -173,14 +173,21 @@ namespace PribeTia.Tests
             Configure(c => c.DataDirectory = _run.Run + "/fresh/");
             try
             {
-                var browser = SignedIn();
-                browser.Get("Setup/Default.aspx");
-                browser.Post(P + "uxCommandCreateTables", "Create tables");
+                // Made again after the folder is removed, as on the server, where its tables go with it.
+                for (int i = 0; i < 2; i++)
+                {
+                    var browser = SignedIn();
+                    browser.Get("Setup/Default.aspx");
+                    browser.Post(P + "uxCommandCreateTables", "Create tables");
+                    if (i == 0)
+                        Directory.Delete(_run.Run + "/fresh", true);
+                }
                 using (var connector = new Connector(DbConfiguration.PribeTiaConnectionString))
                 {
                     var tables = connector.GetDataTable("execute procedure sp_GetTables(null, null, null, 'TABLE')").Rows.Cast<DataRow>().Select(r => (string)r["TABLE_NAME"]);
                     Assert.Equal(new[] { "LENS_RX_STATE", "LOCATION_STATE", "Queries", "QueryTypes", "UserLocations", "UserRoles", "Users" }, tables.OrderBy(t => t, StringComparer.Ordinal));
                     Assert.Equal("Admin", connector.ExecuteScalar("select RoleName from UserRoles where Id = 1"));
+                    Assert.Equal(2, connector.ExecuteScalar("select count(*) from UserRoles"));
                 }
             }
             finally

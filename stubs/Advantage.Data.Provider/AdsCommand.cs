@@ -118,8 +118,8 @@ namespace Advantage.Data.Provider
 
         /// <summary>
         /// Rewrites ADS SQL: quoted paths become canonical table names, bare table names resolve in
-        /// the data directory, ADS column types become SQLite ones, and sp_GetTables lists the
-        /// directory's tables.
+        /// the data directory, ADS column types become SQLite ones, a created table replaces one of
+        /// that name, and sp_GetTables lists the directory's tables.
         /// </summary>
         internal static string Translate(string sql, string directory)
         {
@@ -135,6 +135,9 @@ namespace Advantage.Data.Provider
             {
                 sql = Regex.Replace(sql, @"(?<=[(,]\s*\w+\s+)(\w+)(?=\s*(\(\s*\d+\s*\))?\s*[,)])",
                     m => ColumnTypes.ContainsKey(m.Value) ? ColumnTypes[m.Value] : m.Value);
+                // On the server a free table is a file in its folder and goes with it; here it stays
+                // in the SQLite file, so a new one replaces it.
+                sql = Regex.Replace(sql, @"^\s*create\s+table\s+(""[^""]*"")", "drop table if exists $1; $0", RegexOptions.IgnoreCase);
             }
             return sql;
         }
