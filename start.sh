@@ -11,8 +11,9 @@ engine=$root/002_PribeTia/bin/Debug/net48
 
 dotnet build PribeTia.slnx -v q -nologo
 mkdir -p "$run/downloads"
-gcc -shared -fPIC -O2 -o "$run/libodbcshim.so" stubs/odbc-shim/odbcshim.c -Wl,--no-as-needed \
-  /usr/lib/x86_64-linux-gnu/odbc/libsqlite3odbc.so -Wl,-rpath,/usr/lib/x86_64-linux-gnu/odbc -ldl
+odbc=/usr/lib/$(gcc -print-multiarch)/odbc
+gcc -shared -fPIC -O2 -o "$run/libodbcshim.so" -DDRIVER="\"$odbc/libsqlite3odbc.so\"" stubs/odbc-shim/odbcshim.c \
+  -Wl,--no-as-needed "$odbc/libsqlite3odbc.so" -Wl,-rpath,"$odbc" -ldl
 printf '[PribeTiaSQLite]\nDriver=%s\n' "$run/libodbcshim.so" > "$run/odbcinst.ini"
 dsn=$(sed -n 's:.*<TorrivelDsnName>\(.*\)</TorrivelDsnName>.*:\1:p' "$engine/EngineConfiguration.xml")
 printf '[%s]\nDriver=PribeTiaSQLite\nDatabase=%s\n' "$dsn" "$ADS_DATABASE_FILE" > "$run/odbc.ini"

@@ -26,7 +26,10 @@ namespace PribeTia.Tests
             Directory.CreateDirectory(DataDirectory);
             string database = Run + "/practice.sqlite";
             Execute("sqlite3", database, File.ReadAllText(root + "/stubs/sample-data.sql").Replace("@DATA@", DataDirectory));
-            Execute("gcc", "-shared -fPIC -o " + Run + "/libodbcshim.so " + root + "/stubs/odbc-shim/odbcshim.c -Wl,--no-as-needed /usr/lib/x86_64-linux-gnu/odbc/libsqlite3odbc.so -Wl,-rpath,/usr/lib/x86_64-linux-gnu/odbc -ldl", null);
+            string odbc;
+            using (Process gcc = Process.Start(new ProcessStartInfo("gcc", "-print-multiarch") { UseShellExecute = false, RedirectStandardOutput = true }))
+                odbc = "/usr/lib/" + gcc.StandardOutput.ReadToEnd().Trim() + "/odbc";
+            Execute("gcc", "-shared -fPIC -o " + Run + "/libodbcshim.so -DDRIVER=\\\"" + odbc + "/libsqlite3odbc.so\\\" " + root + "/stubs/odbc-shim/odbcshim.c -Wl,--no-as-needed " + odbc + "/libsqlite3odbc.so -Wl,-rpath," + odbc + " -ldl", null);
             File.WriteAllText(Run + "/odbcinst.ini", "[PribeTiaSQLite]\nDriver=" + Run + "/libodbcshim.so\n");
             File.WriteAllText(Run + "/odbc.ini", "[Torrivel]\nDriver=PribeTiaSQLite\nDatabase=" + database + "\n");
             Environment.SetEnvironmentVariable("ODBCSYSINI", Run);

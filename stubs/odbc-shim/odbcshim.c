@@ -14,7 +14,7 @@ typedef short SQLRETURN;
 typedef int SQLINTEGER;
 typedef unsigned char SQLCHAR;
 #define SQL_NTS (-3)
-#define DRIVER "/usr/lib/x86_64-linux-gnu/odbc/libsqlite3odbc.so"
+/* DRIVER, the real driver's path, is given at build time with -D (its folder depends on the machine). */
 
 #define IS_NAME_START(c) ((c) == '_' || (((c) | 32) >= 'a' && ((c) | 32) <= 'z'))
 #define IS_NAME_PART(c) (IS_NAME_START(c) || ((c) >= '0' && (c) <= '9'))
