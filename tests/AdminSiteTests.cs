@@ -54,7 +54,7 @@ namespace PribeTia.Tests
                 {
                     string type = Attribute(input.Value, "type") ?? "text", name = Attribute(input.Value, "name");
                     if (name != null && type != "submit" && (!(type == "checkbox" || type == "radio") || input.Value.Contains("checked")))
-                        fields[name] = Attribute(input.Value, "value") ?? "on";
+                        fields[name] = Attribute(input.Value, "value") ?? (type == "text" || type == "password" ? "" : "on");
                 }
                 foreach (Match select in Regex.Matches(Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
                 {
@@ -164,6 +164,35 @@ namespace PribeTia.Tests
             {
                 Configure(c => { c.ApiSubInstance = null; c.EnableOrderProcessing = false; c.PauseOrderProcessing = false; });
             }
+        }
+
+        [Fact]
+        public void SetupMovesTheSiteToANewPortAndBack()
+        {
+            var browser = SignedIn();
+            browser.Get("Setup/Default.aspx");
+            try
+            {
+                Assert.Contains("value=\"18095\"", browser.Post(P + "uxFieldAdminPortNumber", "18095", P + "uxCommandUpdateConfiguration", "Save"));
+                Assert.ThrowsAny<Exception>(() => new Browser().Get("Login.aspx"));
+                browser.Get("http://127.0.0.1:18095/Setup/Default.aspx");
+                browser.Post(P + "uxFieldAdminPortNumber", StandInFixture.SitePort.ToString(), P + "uxCommandUpdateConfiguration", "Save");
+                Assert.Contains("uxFieldUsername", new Browser().Get("Login.aspx"));
+            }
+            finally
+            {
+                Configure(c => c.AdminPortNumber = StandInFixture.SitePort);
+                _run.Control.RestartAdmin();
+            }
+        }
+
+        [Fact]
+        public void TheSiteAnswersAfterAspNetRestartsIt()
+        {
+            new Browser().Get("Login.aspx");
+            File.SetLastWriteTimeUtc(StandInFixture.Site + "/Web.config", DateTime.UtcNow);
+            System.Threading.Thread.Sleep(5000);
+            Assert.Contains("uxFieldUsername", new Browser().Get("Login.aspx"));
         }
 
         [Fact]

@@ -37,19 +37,20 @@ namespace PribeTia.Tests
             Environment.SetEnvironmentVariable("ADS_DATABASE_FILE", database);
 
             File.WriteAllText(Run + "/EngineConfiguration.xml", File.ReadAllText(root + "/002_PribeTia/EngineConfiguration.xml")
-                .Replace("/tmp/pribetia/data/", DataDirectory).Replace(":8091/", ":18091/").Replace(":8092/", ":18092/"));
-            Control = new EngineControl(Run + "/EngineConfiguration.xml", () => { });
+                .Replace("/tmp/pribetia/data/", DataDirectory).Replace(":8091/", ":18091/").Replace(":8092/", ":18092/").Replace(">8090<", ">" + SitePort + "<"));
+            Control = Program.Control(Run + "/EngineConfiguration.xml", Site);
             _host = Program.Host(Control);
             _standIns = new[]
             {
                 Start(root + "/stubs/AdsRestApi/bin/Debug/net48/AdsRestApi.exe", "http://127.0.0.1:18092/ads/ " + database + " adsuser adspass"),
                 Start(root + "/stubs/LabService/bin/Debug/net48/LabService.exe", "http://127.0.0.1:18091/api/ " + root + "/stubs/LabService/seed.json " + ApiKey),
             };
-            AdminHost.WebServer.Start(root + "/001_PribeTiaAdmin/src", SitePort, false);
+            Program.StartAdmin(Site, Control.GetConfiguration());
             System.Threading.Thread.Sleep(2000);
         }
 
         public const int SitePort = 18090;
+        public static readonly string Site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_PribeTiaAdmin/src"));
 
         private static void Execute(string program, string arguments, string input)
         {

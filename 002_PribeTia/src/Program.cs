@@ -21,12 +21,7 @@ namespace PribeTia
         {
             log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config")));
             string siteDirectory = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_PribeTiaAdmin/src");
-            EngineControl control = null;
-            control = new EngineControl(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EngineConfiguration.xml"), () =>
-            {
-                AdminHost.WebServer.Stop();
-                StartAdmin(siteDirectory, control.GetConfiguration());
-            });
+            EngineControl control = Control(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EngineConfiguration.xml"), siteDirectory);
             ServiceHost host = Host(control);
             StartAdmin(siteDirectory, control.GetConfiguration());
 
@@ -51,6 +46,18 @@ namespace PribeTia
             host.Close();
         }
 
+        /// <summary>The control service, whose RestartAdmin serves the site again with the saved settings.</summary>
+        public static EngineControl Control(string settingsFile, string siteDirectory)
+        {
+            EngineControl control = null;
+            control = new EngineControl(settingsFile, () =>
+            {
+                AdminHost.WebServer.Stop();
+                StartAdmin(siteDirectory, control.GetConfiguration());
+            });
+            return control;
+        }
+
         public static ServiceHost Host(EngineControl control)
         {
             var host = new ServiceHost(control);
@@ -61,7 +68,7 @@ namespace PribeTia
             return host;
         }
 
-        private static void StartAdmin(string siteDirectory, EngineConfiguration configuration)
+        public static void StartAdmin(string siteDirectory, EngineConfiguration configuration)
         {
             AdminHost.WebServer.Start(siteDirectory, configuration.AdminPortNumber, configuration.AllowNonLocalAdminRequests);
             Methods.Utils.WriteToConsole(true, string.Format("Admin site on http://127.0.0.1:{0}/", configuration.AdminPortNumber));

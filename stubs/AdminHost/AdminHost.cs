@@ -15,33 +15,67 @@ namespace AdminHost
 {
     public static class WebServer
     {
-        private static HttpListener _listener;
+        private static readonly object BridgeLock = new object();
+        private static readonly HttpListener Listener = new HttpListener();
         private static Bridge _bridge;
+        private static string _siteDirectory;
 
         public static void Start(string siteDirectory, int port, bool allAddresses)
         {
-            if (_bridge == null)
-                _bridge = (Bridge)ApplicationHost.CreateApplicationHost(typeof(Bridge), "/", Path.GetFullPath(siteDirectory).TrimEnd('/') + "/");
-            var listener = new HttpListener();
-            listener.Prefixes.Add(string.Format("http://{0}:{1}/", allAddresses ? "*" : "127.0.0.1", port));
-            listener.Start();
-            _listener = listener;
-            new Thread(() => Serve(listener)) { IsBackground = true }.Start();
+            lock (BridgeLock)
+            {
+                _siteDirectory = Path.GetFullPath(siteDirectory).TrimEnd('/') + "/";
+                if (_bridge == null)
+                    _bridge = (Bridge)ApplicationHost.CreateApplicationHost(typeof(Bridge), "/", _siteDirectory);
+            }
+            Listener.Prefixes.Add(string.Format("http://{0}:{1}/", allAddresses ? "*" : "127.0.0.1", port));
+            if (!Listener.IsListening)
+            {
+                Listener.Start();
+                new Thread(Serve) { IsBackground = true }.Start();
+            }
         }
 
+        /// <summary>
+        /// Stops listening on the port. The listener itself stays open: closing it would also cut off
+        /// the requests being answered, among them the one that asked for a restart. (Mono's
+        /// Prefixes.Clear keeps the port open; Remove closes it.)
+        /// </summary>
         public static void Stop()
         {
-            if (_listener != null)
-                _listener.Close();
-            _listener = null;
+            foreach (string prefix in Listener.Prefixes.ToArray())
+                Listener.Prefixes.Remove(prefix);
         }
 
-        private static void Serve(HttpListener listener)
+        /// <summary>
+        /// Runs the request in the site's domain. ASP.NET unloads that domain when the site's files
+        /// change (Web.config, bin); then a new host is made and the request answered there.
+        /// </summary>
+        private static Bridge.Answer Process(Func<Bridge, Bridge.Answer> process)
         {
-            while (listener.IsListening)
+            Bridge bridge = _bridge;
+            try
+            {
+                return process(bridge);
+            }
+            catch (AppDomainUnloadedException)
+            {
+                lock (BridgeLock)
+                {
+                    if (_bridge == bridge)
+                        _bridge = (Bridge)ApplicationHost.CreateApplicationHost(typeof(Bridge), "/", _siteDirectory);
+                    bridge = _bridge;
+                }
+                return process(bridge);
+            }
+        }
+
+        private static void Serve()
+        {
+            while (Listener.IsListening)
             {
                 HttpListenerContext context;
-                try { context = listener.GetContext(); }
+                try { context = Listener.GetContext(); }
                 catch (Exception) { return; }
                 ThreadPool.QueueUserWorkItem(_ => Answer(context));
             }
@@ -62,7 +96,7 @@ namespace AdminHost
                 if (path.EndsWith("/"))
                     path += "Default.aspx";
                 string[] headers = request.Headers.AllKeys.SelectMany(k => new[] { k, request.Headers[k] }).ToArray();
-                Bridge.Answer answer = _bridge.Process(request.HttpMethod, path.TrimStart('/'), request.Url.Query.TrimStart('?'), headers, body, request.RemoteEndPoint.Address.ToString(), request.LocalEndPoint.Port);
+                Bridge.Answer answer = Process(bridge => bridge.Process(request.HttpMethod, path.TrimStart('/'), request.Url.Query.TrimStart('?'), headers, body, request.RemoteEndPoint.Address.ToString(), request.LocalEndPoint.Port));
                 context.Response.StatusCode = answer.Status;
                 for (int i = 0; i < answer.Headers.Length; i += 2)
                 {
@@ -71,15 +105,21 @@ namespace AdminHost
                     context.Response.AddHeader(answer.Headers[i], answer.Headers[i + 1]);
                 }
                 context.Response.OutputStream.Write(answer.Body, 0, answer.Body.Length);
+                context.Response.Close();
             }
             catch (Exception ex)
             {
+                // No error in answering one request may end the engine.
                 Console.Error.WriteLine(ex);
-                context.Response.StatusCode = 500;
-            }
-            finally
-            {
-                context.Response.Close();
+                try
+                {
+                    context.Response.StatusCode = 500;
+                    context.Response.Close();
+                }
+                catch (Exception)
+                {
+                    context.Response.Abort();
+                }
             }
         }
     }
