@@ -323,14 +323,14 @@ namespace PribeTia.Tests
         }
 
         [Fact]
-        public void QueryRefusesAWrongPasswordAndChangingStatements()
+        public void QueryRunsASelectBehindItsPassword()
         {
+            string password = Regex.Match(File.ReadAllText(StandInFixture.Site + "/DevTools/Query.aspx.cs"), "uxFieldQueryPassword.Text != \"([^\"]*)\"").Groups[1].Value;
             var browser = SignedIn();
             browser.Get("DevTools/Query.aspx");
+            Assert.Contains("<td>102</td><td>SELLAZA</td>", browser.Post(P + "uxFieldQuery", "select LENSUNIQUE, LAB from LENS_RX", P + "uxFieldQueryPassword", password, P + "uxCommandQuery", "Run"));
             Assert.Contains("Password Incorrect", browser.Post(P + "uxFieldQuery", "select LENSUNIQUE from LENS_RX", P + "uxFieldQueryPassword", "wrong", P + "uxCommandQuery", "Run"));
-            Assert.Contains("Keyword \"delete\" not allowed", browser.Post(P + "uxFieldQuery", "delete from LENS_RX", P + "uxFieldQueryPassword", "wrong", P + "uxCommandQuery", "Run"));
-            // The page's own password is hidden in the code, so its select runs here through what it calls.
-            Assert.Equal(2, TelmeNix.Data.Odbc.Connector.ExecuteScalar<int>(DbConfiguration.CompulinkDsnConnectionString, "select count(*) from LENS_RX"));
+            Assert.Contains("Keyword \"delete\" not allowed", browser.Post(P + "uxFieldQuery", "delete from LENS_RX", P + "uxFieldQueryPassword", password, P + "uxCommandQuery", "Run"));
         }
     }
 }

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/Masters/SiteMaster.Master" AutoEventWireup="true" CodeBehind="Query.aspx.cs" Inherits="PribeTia.Admin.DevTools.Query" %>
+<%@ Page Language="C#" MasterPageFile="~/Masters/SiteMaster.Master" AutoEventWireup="true" ValidateRequest="false" CodeBehind="Query.aspx.cs" Inherits="PribeTia.Admin.DevTools.Query" %>
 <asp:Content ContentPlaceHolderID="content" runat="server">
     <form id="form1" runat="server">
         <asp:TextBox ID="uxFieldQuery" runat="server" TextMode="MultiLine" Rows="8" Columns="80" />
