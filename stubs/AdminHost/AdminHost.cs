@@ -26,7 +26,7 @@ namespace AdminHost
             {
                 _siteDirectory = Path.GetFullPath(siteDirectory).TrimEnd('/') + "/";
                 if (_bridge == null)
-                    _bridge = (Bridge)ApplicationHost.CreateApplicationHost(typeof(Bridge), "/", _siteDirectory);
+                    _bridge = NewBridge();
             }
             Listener.Prefixes.Add(string.Format("http://{0}:{1}/", allAddresses ? "*" : "127.0.0.1", port));
             if (!Listener.IsListening)
@@ -34,6 +34,11 @@ namespace AdminHost
                 Listener.Start();
                 new Thread(Serve) { IsBackground = true }.Start();
             }
+        }
+
+        private static Bridge NewBridge()
+        {
+            return (Bridge)ApplicationHost.CreateApplicationHost(typeof(Bridge), "/", _siteDirectory);
         }
 
         /// <summary>
@@ -63,7 +68,7 @@ namespace AdminHost
                 lock (BridgeLock)
                 {
                     if (_bridge == bridge)
-                        _bridge = (Bridge)ApplicationHost.CreateApplicationHost(typeof(Bridge), "/", _siteDirectory);
+                        _bridge = NewBridge();
                     bridge = _bridge;
                 }
                 return process(bridge);
