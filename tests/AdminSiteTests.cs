@@ -133,7 +133,7 @@ namespace PribeTia.Tests
         [Fact]
         public void AnUnhandledErrorIsReportedUnderLoggedExceptions()
         {
-            string reports = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_PribeTiaAdmin/src/LoggedExceptions");
+            string reports = StandInFixture.Site + "/LoggedExceptions";
             int before = Directory.Exists(reports) ? Directory.GetFiles(reports).Length : 0;
             var browser = SignedIn();
             Assert.Throws<HttpRequestException>(() => browser.Get("Missing.aspx"));
