@@ -53,7 +53,7 @@ namespace PribeTia.Tests
             var page = new Page();
             var list = new DropDownList { ID = "doctors" };
             page.Controls.Add(list);
-            foreach (var entry in new[] { "a:Active", "b:Active", "c:Inactive", "d:", "e:New" })
+            foreach (var entry in new[] { "a:Active", "b:Active", "c:Inactive", "d:", "e:New \"<A&B>\"" })
             {
                 var item = new ListItem(entry.Split(':')[0]);
                 if (entry.Split(':')[1] != "")
@@ -66,7 +66,7 @@ namespace PribeTia.Tests
             string html = text.ToString().Replace(Environment.NewLine, "");
             Assert.Equal("<optgroup label=\"Active\"><option value=\"a\" optgroup=\"Active\">a</option><option value=\"b\" selected=\"selected\" optgroup=\"Active\">b</option></optgroup>"
                 + "<optgroup label=\"Inactive\"><option value=\"c\" optgroup=\"Inactive\">c</option></optgroup><option value=\"d\">d</option>"
-                + "<optgroup label=\"New\"><option value=\"e\" optgroup=\"New\">e</option></optgroup>", html);
+                + "<optgroup label=\"New &quot;&lt;A&amp;B>&quot;\"><option value=\"e\" optgroup=\"New &quot;&lt;A&amp;B>&quot;\">e</option></optgroup>", html);
         }
 
         [Fact]

@@ -96,9 +96,7 @@ namespace TelmeNix.Web.UI.WebControls.Adapters
         private void RenderOptionGroupBeginTag(String name, HtmlTextWriter writer)
         {
             writer.WriteBeginTag(OptionGroupAttributeName);
-            // WriteAttribute without the encode flag writes the group name as it is, without HTML
-            // encoding.
-            writer.WriteAttribute("label", name);
+            writer.WriteAttribute("label", name, true);
             writer.Write('>');
             writer.WriteLine();
         }
@@ -129,7 +127,7 @@ namespace TelmeNix.Web.UI.WebControls.Adapters
             // copied.
             foreach(var key in item.Attributes.Keys)
             {
-                writer.WriteAttribute((string)key, item.Attributes[(string)key]);
+                writer.WriteAttribute((string)key, item.Attributes[(string)key], true);
             }
 
             writer.Write('>');
