@@ -40,8 +40,9 @@ namespace PribeTia.Tests
         {
             Assert.Equal("\u001b[31m\u001b[104mred on blue\u001b[0m", WriteAnsi("$rBred on blue$x"));
             Assert.Equal("a $r b", WriteAnsi("a $$r b"));
-            Assert.Equal("\u001b[92mx\u001b[92my", WriteAnsi("$Gx$Gy"));
+            Assert.Equal("\u001b[92mx\u001b[92m\u001b[43m", WriteAnsi("$Gx$Gy"));
             Assert.Equal("plain", WriteAnsi("$ plain"));
+            Assert.Equal("\u001b[31m: $r", WriteAnsi("$r: $$r"));
         }
 
         [Fact]

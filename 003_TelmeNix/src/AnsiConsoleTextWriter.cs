@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
-using TelmeNix.Collections.Generic;
 
 namespace TelmeNix
 {
@@ -203,21 +202,19 @@ namespace TelmeNix
         private static string ReplaceEscapeSequence(string source)
         {
             StringBuilder temporary = new StringBuilder(source);
-            // Runs before the regex so that "$x" is never read as a color code. 'x' is not in the
-            // regex character set in any case.
-            temporary = temporary.Replace("$x", ResetSequence);
-            // "$$" is turned into "\$" so the regex lookbehind skips it. The backslash is removed
-            // again at the end, leaving a literal "$". This must run before the regex match and
-            // the final unescape runs after it.
+            // "$$" is turned into "\$" so the regex lookbehinds skip it. The backslash is removed
+            // again at the end, leaving a literal "$". This must run before "$x" and the regex
+            // match, and the final unescape runs after them.
             temporary = temporary.Replace("$$", "\\$");
+            // An unescaped "$x" is the reset. 'x' is not in the color regex's character set.
+            temporary = new StringBuilder(Regex.Replace(temporary.ToString(), @"(?<!\\)\$x", ResetSequence));
 
-            // The match runs on a snapshot of the text. Replacements below act on the builder, not
-            // on this string.
+            // The match runs on a snapshot of the text. Each match is replaced at its own
+            // position, last first, so the positions of the earlier ones still hold and an
+            // escaped code or a longer code that starts with the same text is left alone.
             MatchCollection matches = RegexColorCodeEscapeSequence.Matches(temporary.ToString());
 
-            // Matches are deduplicated by text because StringBuilder.Replace substitutes every
-            // occurrence at once. Replacing the same code twice would only do redundant work.
-            foreach (Match match in matches.OfType<Match>().Distinct(DelegateEqualityComparer<Match>.Create((m1, m2) => m1.Value.Equals(m2.Value))))
+            foreach (Match match in matches.OfType<Match>().Reverse())
             {
                 string foreground = string.Empty;
                 string background = string.Empty;
@@ -246,7 +243,7 @@ namespace TelmeNix
 
                 // A code that sets neither color, such as "$ " or "$  ", is replaced with an empty
                 // string, so it disappears from the output.
-                temporary = temporary.Replace(match.Value, string.Format("{0}{1}", foreground, background));
+                temporary = temporary.Remove(match.Index, match.Length).Insert(match.Index, string.Format("{0}{1}", foreground, background));
             }
 
             // Runs last, so that "$$" from the caller ends up as a single literal "$".
