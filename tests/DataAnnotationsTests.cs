@@ -26,13 +26,15 @@ namespace PribeTia.Tests
             Assert.False(new NonZeroAttribute().IsValid("0.00"));
             Assert.False(new NonZeroAttribute().IsValid("abc"));
             Assert.True(new NonZeroAttribute().IsValid(null));
-            Assert.Equal("The value has to be greater than Axis.", new GreaterThanAttribute(0).FormatErrorMessage("Axis"));
+            Assert.Equal("The value has to be greater than 0.", new GreaterThanAttribute(0).FormatErrorMessage("Axis"));
+            Assert.Equal("The value has to have 2 digits in the fraction.", new FixedPrecisionAttribute(2).FormatErrorMessage("Cylinder"));
         }
 
         [DataContract]
         public class Inner : IValidatableObject
         {
             [DataMember] [NonZero] public decimal Count { get; set; }
+            [DataMember] public Outer Parent { get; set; }
             public System.Collections.Generic.IEnumerable<ValidationResult> Validate(ValidationContext context)
             {
                 yield return new ValidationResult("inner rule");
@@ -51,9 +53,10 @@ namespace PribeTia.Tests
         public void DeepValidationFollowsDataMembersOnly()
         {
             var operand = new Outer { Axis = 0, Child = new Inner(), NotAMember = new Inner() };
+            operand.Child.Parent = operand;
             var messages = new DataAnnotationsObjectValidator().Validate(operand, true).Select(r => r.ErrorMessage).ToArray();
             Assert.Equal(3, messages.Length);
-            Assert.Contains("The value has to be greater than Axis.", messages);
+            Assert.Contains("The value has to be greater than 0.", messages);
             Assert.Contains("The value may not be 0.", messages);
             Assert.Contains("inner rule", messages);
             Assert.Empty(new DataAnnotationsObjectValidator().Validate(null, true));

@@ -92,8 +92,8 @@ namespace PribeTia.Tests
             var configuration = new ExplicitConfiguration { ClientProductName = "A", ClientIdentity = "B", BaseCurve = 8.6m, Diameter = 14.2m, Cylinder = 0.75m, Axis = 181 };
             var messages = validator.Validate(configuration, true).Select(r => r.ErrorMessage).ToArray();
             Assert.Contains("ProductName and ClientProductId are mutually exclusive fields", messages);
-            Assert.Contains("The value has to be less than Cylinder.", messages);
-            Assert.Contains("The value has to be less than or equal to Axis.", messages);
+            Assert.Contains("The value has to be less than 0.", messages);
+            Assert.Contains("The value has to be less than or equal to 180.", messages);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace TelmeNix.ComponentModel.DataAnnotations
         /// <returns>The formatted error message.</returns>
         public override string FormatErrorMessage(string name)
         {
-            return this.FormatErrorMessage(name, this.Limit);
+            return this.FormatErrorMessage(this.Limit.ToString(), name);
         }
 
         /// <summary>

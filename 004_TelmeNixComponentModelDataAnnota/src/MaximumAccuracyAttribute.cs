@@ -40,7 +40,7 @@ namespace TelmeNix.ComponentModel.DataAnnotations
         /// <returns>The formatted error message.</returns>
         public override string FormatErrorMessage(string name)
         {
-            return this.FormatErrorMessage(name, this.Accuracy);
+            return this.FormatErrorMessage(this.Accuracy.ToString(), name);
         }
 
         /// <summary>

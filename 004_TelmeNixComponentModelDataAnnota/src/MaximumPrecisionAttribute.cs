@@ -48,7 +48,7 @@ namespace TelmeNix.ComponentModel.DataAnnotations
         /// <returns>The formatted error message.</returns>
         public override string FormatErrorMessage(string name)
         {
-            return this.FormatErrorMessage(name, this.Precision);
+            return this.FormatErrorMessage(this.Precision.ToString(), name);
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace TelmeNix.ComponentModel.DataAnnotations.Extensions
                 {
                     // Deep validation does not go through validator; the operand goes into the
                     // recursive walk below.
-                    results = Extensions.Validate(new Object[] { operand });
+                    results = Extensions.Validate(new Object[] { operand }, new List<Object> { operand });
                 }
             }
 
@@ -60,11 +60,12 @@ namespace TelmeNix.ComponentModel.DataAnnotations.Extensions
         /// and validating operands that implement IValidatableObject.
         /// </summary>
         /// <param name="operands">The collection of operands to validate.</param>
+        /// <param name="visited">The objects that the walk has already reached.</param>
         /// <returns>A collection that holds the results of the validation. The result is an empty collection if all operands are valid.</returns>
         /// <remarks>
         /// Each IValidatableObject instance is validated with its own, locally created ValidationContext instance.
         /// </remarks>
-        private static IEnumerable<ValidationResult> Validate(IEnumerable<Object> operands)
+        private static IEnumerable<ValidationResult> Validate(IEnumerable<Object> operands, List<Object> visited)
         {
             // The empty result ends the recursion once a level has no values left.
             IEnumerable<ValidationResult> results = Enumerable.Empty<ValidationResult>();
@@ -74,11 +75,13 @@ namespace TelmeNix.ComponentModel.DataAnnotations.Extensions
             // the next level.
             if ((operands ?? new Object[] { }).Count() > 0)
             {
-                /* 1: collect all the property values on the current instance */
+                /* 1: collect all the property values on the current instance; an object already reached is walked once only */
                 IEnumerable<object> values = (from o in
                                                   (from o in operands from property in TypeDescriptor.GetProperties(o).Cast<PropertyDescriptor>() select new { o, property })
                                               where (from attribute in o.property.Attributes.OfType<DataMemberAttribute>() select attribute).Count() == 1
-                                              select o.property.GetValue(o.o));
+                                              select o.property.GetValue(o.o))
+                                              .Where(value => value == null || !visited.Any(seen => ReferenceEquals(seen, value))).ToArray();
+                visited.AddRange(values);
 
                 /* handle all attributes that define rules */
                 results = (from o in
@@ -87,7 +90,7 @@ namespace TelmeNix.ComponentModel.DataAnnotations.Extensions
                                 from attribute in property.Attributes.OfType<ValidationAttribute>()
                                 select new { input, property, attribute })
                            where (o.attribute.IsValid(o.property.GetValue(o.input)) == false)
-                           select new ValidationResult(o.attribute.FormatErrorMessage(o.property.Name))).Union(Validate(values));
+                           select new ValidationResult(o.attribute.FormatErrorMessage(o.property.Name))).Union(Validate(values, visited));
 
                 /* 
                  * apply validation to inner instances, if the inner instance implements IValidatableObject. In the case of deep validation,
@@ -106,8 +109,6 @@ namespace TelmeNix.ComponentModel.DataAnnotations.Extensions
                         ValidationContext validationContext = new ValidationContext(customValidatableObject, null, null);
                         // Union removes duplicates by ValidationResult equality, which is by
                         // reference, so identical messages from different objects are all kept.
-                        // Nothing tracks visited objects, so a cycle among data members recurses
-                        // without end.
                         results = results.Union(customValidatableObject.Validate(validationContext));
                     }
                 }
