@@ -76,6 +76,7 @@ namespace PribeTia.Tests
             Assert.True(new AddressResult { CountryCode = 840, Lines = new[] { "Springfield, IL  62701", "12 OAK ST" } }.Equals(stored));
             Assert.False(new AddressResult { CountryCode = 840, Lines = new[] { "99 Elm Ave", "Chicago, IL  60601" } }.Equals(stored));
             Assert.False(new AddressResult { CountryCode = 124, Lines = stored.Lines }.Equals(stored));
+            Assert.True(new AddressResult { Lines = stored.Lines }.Equals(new AddressResult { Lines = stored.Lines }));
 
             var phone = new PhoneResult { PhoneTypeId = 2, Number = "5551234567" };
             Assert.True(new PhoneResult { PhoneTypeId = 2, Number = "5551234568" }.Equals(phone));
@@ -89,6 +90,7 @@ namespace PribeTia.Tests
             var validator = new DevTrends.WCFDataAnnotations.DataAnnotationsObjectValidator();
             var person = new PersonRequest { FirstName = "Ann", LastName = "Lee", DateOfBirth = DateTime.MinValue, Gender = "m" };
             Assert.Equal(2, validator.Validate(person, true).Count());
+            Assert.Equal("The DateStarted field is required.", validator.Validate(new PatientRequest(), true).Single().ErrorMessage);
             var configuration = new ExplicitConfiguration { ClientProductName = "A", ClientIdentity = "B", BaseCurve = 8.6m, Diameter = 14.2m, Cylinder = 0.75m, Axis = 181 };
             var messages = validator.Validate(configuration, true).Select(r => r.ErrorMessage).ToArray();
             Assert.Contains("ProductName and ClientProductId are mutually exclusive fields", messages);

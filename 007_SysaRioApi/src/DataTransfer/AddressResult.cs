@@ -27,8 +27,8 @@ namespace SysaRio.Api.DataTransfer
         {
             bool result = false;
 
-            // Equal CountryCode values that are both null pass this check, but the later .Value
-            // calls then throw.
+            // Equal CountryCode values that are both null pass this check; a null code has no
+            // splitting rule, like any code other than 840.
             if (this.CountryCode == other.CountryCode)
             {
                 if (this.Lines != null && other.Lines != null)
@@ -50,9 +50,9 @@ namespace SysaRio.Api.DataTransfer
 
                     for (int i = 0; i < l; i++)
                     {
-                        var l1Parts = GetAddressComponents(a1[i], this.CountryCode.Value);
+                        var l1Parts = GetAddressComponents(a1[i], this.CountryCode.GetValueOrDefault());
 
-                        var l2Parts = GetAddressComponents(a2[i], other.CountryCode.Value);
+                        var l2Parts = GetAddressComponents(a2[i], other.CountryCode.GetValueOrDefault());
 
                         // A component-count mismatch adds one to the denominator and nothing to
                         // the numerator, so that line counts fully against the match.

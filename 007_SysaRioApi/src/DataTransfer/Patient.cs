@@ -5,13 +5,13 @@ using SysaRio.Api.ServiceModel.Channels;
 
 namespace SysaRio.Api.DataTransfer {
   /// <summary>
-  /// Required on a non-nullable DateTime never fails, because an omitted value arrives as MinValue.
+  /// DateStarted is nullable so that an omitted date is null and fails Required.
   /// </summary>
   [DataContract(Namespace = "http://sysario.telmenix.com/api/Patients/Patient")]
   public class PatientRequest : BasicRequest {
     [DataMember(EmitDefaultValue = false)] public string MyPatientId { get; set; }
     [DataMember] public int? PersonId { get; set; }
-    [Required] [DataMember] public DateTime DateStarted { get; set; }
+    [Required] [DataMember] public DateTime? DateStarted { get; set; }
     [DataMember] public int? LocationId { get; set; }
   }
 

@@ -29,7 +29,7 @@ namespace SysaRio.Api.DataTransfer {
       // A null Gender counts as blank. After trimming, only uppercase "F" or "M" is accepted, so
       // "m" fails.
       if (!Regex.IsMatch((Gender ?? string.Empty).Trim(), "^[FM]?$"))
-        yield return new ValidationResult("The field {0} must be \"M\" (male), \"F\" (female), or blank (unspecified)");
+        yield return new ValidationResult("The field Gender must be \"M\" (male), \"F\" (female), or blank (unspecified)");
       // Catches an explicit DateTime.MinValue, which Required lets through.
       if (DateOfBirth == DateTime.MinValue) yield return new ValidationResult("The DateOfBirth field is required.");
     }
