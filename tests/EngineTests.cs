@@ -60,6 +60,7 @@ namespace PribeTia.Tests
             command.Parameters.AddWithValue(":other", "y");
             using (var connector = new TelmeNix.Data.Odbc.Connector(DbConfiguration.CompulinkDsnConnectionString))
                 Assert.Equal(true, connector.GetDataTable(command).Rows[0][0]);
+            Assert.Equal((int?)2, TelmeNix.Data.Odbc.Connector.ExecuteScalar<int?>(DbConfiguration.CompulinkDsnConnectionString, "select count(*) from LOCATION"));
         }
 
         [Fact]

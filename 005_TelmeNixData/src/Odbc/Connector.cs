@@ -282,7 +282,7 @@ namespace TelmeNix.Data.Odbc
             
             if(scalarReturnValue != null && scalarReturnValue != DBNull.Value)
 			{				
-				returnValue = (T) Convert.ChangeType(scalarReturnValue,typeof(T));				
+				returnValue = (T) Convert.ChangeType(scalarReturnValue, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));				
 			}
             return returnValue;
         }
@@ -470,12 +470,22 @@ namespace TelmeNix.Data.Odbc
         }
 
         /// <summary>
-        /// The Connector is not disposed here: disposing it would close the connection under the
-        /// returned reader. Closing the reader closes the connection instead.
+        /// The Connector is not disposed once it returns a reader: disposing it would close the
+        /// connection under that reader. Closing the reader closes the connection instead.
         /// </summary>
         public static IDataReader ExecuteReader(string connectionString, OdbcCommand odbcC)
         {
-			return new Connector(connectionString).ExecuteReader(odbcC);
+			Connector connector = new Connector(connectionString);
+			try
+			{
+				return connector.ExecuteReader(odbcC);
+			}
+			catch
+			{
+				// No reader was made to close the connection, so the connector closes it.
+				connector.Dispose();
+				throw;
+			}
         }
 
         private static OdbcCommand GetOdbcCommand(string sql)

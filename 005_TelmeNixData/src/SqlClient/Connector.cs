@@ -300,7 +300,7 @@ namespace TelmeNix.Data.SqlClient
             
             if(scalarReturnValue != null && scalarReturnValue != DBNull.Value)
 			{				
-				returnValue = (T) Convert.ChangeType(scalarReturnValue,typeof(T));				
+				returnValue = (T) Convert.ChangeType(scalarReturnValue, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));				
 			}
             return returnValue;
         }
@@ -488,12 +488,22 @@ namespace TelmeNix.Data.SqlClient
         }
 
         /// <summary>
-        /// Deliberately not disposed: the returned reader needs the open connection, which closes
-        /// when the reader closes.
+        /// Deliberately not disposed once a reader is returned: the reader needs the open
+        /// connection, which closes when the reader closes.
         /// </summary>
         public static IDataReader ExecuteReader(string connectionString, SqlCommand sqlC)
         {
-			return new Connector(connectionString).ExecuteReader(sqlC);
+			Connector connector = new Connector(connectionString);
+			try
+			{
+				return connector.ExecuteReader(sqlC);
+			}
+			catch
+			{
+				// No reader was made to close the connection, so the connector closes it.
+				connector.Dispose();
+				throw;
+			}
         }
 
         private static SqlCommand GetSqlCommand(string sql)
