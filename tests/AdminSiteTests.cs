@@ -302,7 +302,8 @@ namespace PribeTia.Tests
                 folders.SetValue("{374DE290-123F-4565-9164-39C4925E467B}", downloads);
                 folders.Flush();
             }
-            File.WriteAllText("log.txt", "2026-12-14 06:30:23,922 [1] DEBUG - first entry\n2026-12-14 06:30:24,000 [7] ERROR - second entry\n   at its detail line\n");
+            File.WriteAllText("log.txt", "2026-12-14 06:30:23,922 [1] DEBUG - first entry\n2026-12-14 06:30:24,000 [7] ERROR - second entry\n   at its detail line\n   in /src/order-line.cs\n"
+                + "2026-12-14 06:30:25,000 [7] INFO  - third entry" + new string('.', 100) + "\n");
             try
             {
                 var browser = SignedIn();
@@ -311,6 +312,7 @@ namespace PribeTia.Tests
                 Assert.Equal("", browser.ControlInRow("first entry"));
                 browser.Post(browser.ControlInRow("second entry"), "View");
                 Assert.Contains("&nbsp;&nbsp;&nbsp;&nbsp;   at its detail line", browser.Html);
+                Assert.Contains("> third entry" + new string('.', 88) + "...<", browser.Html);
                 browser.Post("__EVENTTARGET", P + "uxLayoutLogGrid", "__EVENTARGUMENT", "Sort$Thread");
                 Assert.True(browser.Html.IndexOf("> first entry") < browser.Html.IndexOf("> second entry"));
                 browser.Post(P + "uxButtonDownload", "Download");

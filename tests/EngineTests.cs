@@ -142,6 +142,22 @@ namespace PribeTia.Tests
             Assert.Null(Order.ProcessOrder(id, 2, 102, 2, 5002));
             Assert.Equal(3, _run.Sql("select ProcessingState from LENS_RX_STATE where Id = " + id));
             Assert.Equal("[\"BaseCurve specified is invalid\"]", _run.Sql("select LastResult from LENS_RX_STATE where Id = " + id));
+
+            // The lab takes the order but the practice database refuses its number.
+            _run.Resend(101);
+            Order.MarkedForPickup(101);
+            id = Order.GetStateId(101);
+            TelmeNix.Data.Odbc.Connector.ExecuteNonQuery(DbConfiguration.CompulinkDsnConnectionString, "create trigger NoOrderNumber before update of LABORDER on LENS_RX begin select raise(fail, 'read-only'); end");
+            try
+            {
+                Assert.Null(Order.ProcessOrder(id, 1, 101, 1, 5001));
+            }
+            finally
+            {
+                TelmeNix.Data.Odbc.Connector.ExecuteNonQuery(DbConfiguration.CompulinkDsnConnectionString, "drop trigger NoOrderNumber");
+            }
+            Assert.Equal(3, _run.Sql("select ProcessingState from LENS_RX_STATE where Id = " + id));
+            Assert.Contains("LABORDER could not be written", (string)_run.Sql("select LastResult from LENS_RX_STATE where Id = " + id));
         }
 
         private static OrderLine Line(string product, object baseCurve, object cylinder, object axis, string add = "", string multifocal = "")

@@ -26,7 +26,7 @@ namespace PribeTia
 
         public static void LogInfo(string s)
         {
-            Logger.InfoFormat(s);
+            Logger.Info(s);
             Methods.Utils.WriteToConsole(true, s);
         }
 

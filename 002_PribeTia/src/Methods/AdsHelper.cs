@@ -73,8 +73,7 @@ namespace PribeTia.Methods
                     // The body is read as a Json.NET token and parsed again as a JObject. A
                     // top-level array or scalar throws here and is rethrown.
                     JObject resultJObj = JObject.Parse(oResponse.Result.ToString());
-                    // This stores the completed read Task, not the body text.
-                    adsResponse.FullRestResponse = oResponse;
+                    adsResponse.FullRestResponse = oResponse.Result;
                     adsResponse.ParsedResult = resultJObj;
 
                     return adsResponse;

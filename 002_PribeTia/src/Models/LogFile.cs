@@ -27,11 +27,11 @@ namespace PribeTia.Models
                         while (sr.Peek() >= 0)
                         {
                             string s = sr.ReadLine();
-                            // A line with a dash past its first character is taken as a new entry,
+                            // A line that starts with the layout's date and thread is a new entry,
                             // for example "2020-01-01 10:00:00,123 [7] DEBUG - text". The time is
                             // the text before the first comma and the thread is the text inside
                             // the first brackets.
-                            if (s.IndexOf('-') > 0)
+                            if (System.Text.RegularExpressions.Regex.IsMatch(s, @"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d,\d+ \["))
                             {                     
 
                                 string ptime = s.Split(',')[0];
@@ -48,12 +48,13 @@ namespace PribeTia.Models
                                 item.Thread = System.Convert.ToInt32(pthread);
                                 item.Mode = pmode;
 
-                                // Bodies over 100 characters are cut before the first colon and
-                                // the full line is kept in the overflow.
+                                // Bodies over 100 characters are cut before the first colon, or
+                                // after 100 characters without one, and the full line is kept in
+                                // the overflow.
                                 if(pbody.Length > 100)
                                 {
                                     plineoverflow = s;
-                                    pbody = pbody.Substring(0, (psub.IndexOf(':') - 1));
+                                    pbody = pbody.Substring(0, pbody.IndexOf(':') > 0 ? pbody.IndexOf(':') : 100);
                                     pbody = pbody + "...";
                                 }
 

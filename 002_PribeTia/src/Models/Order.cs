@@ -72,10 +72,9 @@ namespace PribeTia.Models
                 Log4Net.LogDebug("Patient Id is :" + order.Patient.NewPatientId);
                 Log4Net.LogDebug("Doctor Id is :" + order.PatientDoctor.ProvUnique);
                 Exam.SetExamPrescription(order.OrderExam.NewExamId, order.OdLine, order.OsLine);
-                Order.UpdateLensRxWithOrderNumber(order.LensUnique, order.NewOrderId, order.StateId);
-                // Uses the caller's stateId, not order.StateId, so when the caller passed null the
-                // state row is not marked Success.
-                Order.SetOrderState(stateId, ProcessingState.Success, string.Empty);
+                if (!Order.UpdateLensRxWithOrderNumber(order.LensUnique, order.NewOrderId, order.StateId))
+                    throw new InvalidOperationException(string.Format("Order #{0} was sent, but LABORDER could not be written for LENSUNIQUE {1}", order.NewOrderId, order.LensUnique));
+                Order.SetOrderState(order.StateId, ProcessingState.Success, string.Empty);
 
                 Utils.WriteToConsole(true, string.Format("Order transmitted successfully; Order #{0}", order.NewOrderId));
 
@@ -256,8 +255,8 @@ namespace PribeTia.Models
         /// <summary>
         /// The order number is written into the practice database through the ODBC DSN, not the
         /// state database. Once LABORDER is set, ListOfOrdersToProcess no longer selects the
-        /// prescription. Returns false on failure instead of throwing, and ProcessOrder ignores the
-        /// result.
+        /// prescription. Returns false on failure instead of throwing, and ProcessOrder then
+        /// records the order as an Error.
         /// </summary>
         private static bool UpdateLensRxWithOrderNumber(int lensUnique, int newOrderId, int? stateId)
         {
@@ -359,8 +358,9 @@ namespace PribeTia.Models
             sql.AppendLine($"	{lensUnique},");
             sql.AppendLine($"	{(int)ProcessingState.MarkedForPickup},");
             sql.AppendLine($"	'',");
-            sql.AppendLine($"	'{DateTimeOffset.UtcNow.UtcDateTime:MM/dd/yyyy}',");
-            sql.AppendLine($"	'{DateTimeOffset.UtcNow.UtcDateTime:HH:mm:ss}'");
+            DateTime created = DateTimeOffset.UtcNow.UtcDateTime;
+            sql.AppendLine($"	'{created:MM/dd/yyyy}',");
+            sql.AppendLine($"	'{created:HH:mm:ss}'");
             sql.AppendLine(");");
             Connector.ExecuteNonQuery(DbConfiguration.PribeTiaConnectionString, sql);
             return true;

@@ -199,8 +199,9 @@ namespace PribeTia.Data.Sybase
             return ExecuteScalar<T>(GetAdsCommand(sql));
         }
         /// <summary>
-        /// A null or DBNull result returns default(T). Otherwise Convert.ChangeType is used, which
-        /// throws for a Nullable&lt;T&gt; target or a value it cannot convert.
+        /// A null or DBNull result returns default(T). Otherwise Convert.ChangeType is used, to
+        /// the underlying type of a Nullable&lt;T&gt; target, and throws for a value it cannot
+        /// convert.
         /// </summary>
         public virtual T ExecuteScalar<T>(IDbCommand dbC)
         {
@@ -208,7 +209,7 @@ namespace PribeTia.Data.Sybase
             object obj = ExecuteScalar(dbC);
             if (obj != null && obj != DBNull.Value)
             {
-                value = (T)Convert.ChangeType(obj, typeof(T));
+                value = (T)Convert.ChangeType(obj, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
             }
             return value;
         }
@@ -333,13 +334,22 @@ namespace PribeTia.Data.Sybase
             return ExecuteReader(connectionString, GetAdsCommand(sql));
         }
         /// <summary>
-        /// The temporary connector is not disposed here. The reader's CloseConnection behaviour is
-        /// what closes its connection.
+        /// The temporary connector is not disposed once it returns a reader. The reader's
+        /// CloseConnection behaviour is what closes its connection.
         /// </summary>
         public static IDataReader ExecuteReader(string connectionString, AdsCommand adsC)
         {
             var connector = new Connector(connectionString);
-            return connector.ExecuteReader(adsC as IDbCommand);
+            try
+            {
+                return connector.ExecuteReader(adsC as IDbCommand);
+            }
+            catch
+            {
+                // No reader was made to close the connection, so the connector closes it.
+                connector.Dispose();
+                throw;
+            }
         }
         #endregion ExecuteReader
         #endregion Methods
