@@ -10,7 +10,7 @@ export MONO_IOMAP=all ODBCSYSINI=$run ODBCINI=$run/odbc.ini ADS_DATABASE_FILE=$r
 engine=$root/002_PribeTia/bin/Debug/net48
 
 dotnet build PribeTia.slnx -v q -nologo
-mkdir -p "$run/downloads"
+mkdir -p "$run"
 odbc=/usr/lib/$(gcc -print-multiarch)/odbc
 gcc -shared -fPIC -O2 -o "$run/libodbcshim.so" -DDRIVER="\"$odbc/libsqlite3odbc.so\"" stubs/odbc-shim/odbcshim.c \
   -Wl,--no-as-needed "$odbc/libsqlite3odbc.so" -Wl,-rpath,"$odbc" -ldl
@@ -22,10 +22,6 @@ if [ ! -f "$ADS_DATABASE_FILE" ]; then
   rm -rf "$data" && mkdir -p "$data"
   sed "s#@DATA@#$data#g" stubs/sample-data.sql | sqlite3 "$ADS_DATABASE_FILE"
 fi
-# LogView's Download reads the Windows downloads folder from the registry, which Mono keeps in files.
-shell=~/.mono/registry/CurrentUser/software/microsoft/windows/currentversion/explorer/shell\ folders
-mkdir -p "$shell"
-printf '<values>\n<value name="{374DE290-123F-4565-9164-39C4925E467B}" type="string">%s</value>\n</values>\n' "$run/downloads" > "$shell/values.xml"
 
 key=$(sed -n 's:.*<ApiKey>\(.*\)</ApiKey>.*:\1:p' "$engine/EngineConfiguration.xml")
 mono stubs/AdsRestApi/bin/Debug/net48/AdsRestApi.exe http://127.0.0.1:8092/ads/ "$ADS_DATABASE_FILE" adsuser adspass &

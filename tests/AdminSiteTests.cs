@@ -253,6 +253,9 @@ namespace PribeTia.Tests
                 browser.Post(browser.ControlInRow(">Email<"), "Edit");
                 browser.Post(browser.ControlInRow("uxFieldMappedValue"), "Update", P + "uxLayoutGridvewMappingPairs$ctl08$uxFieldMappedValue", "EMAIL2");
                 Assert.Equal("EMAIL2", Mapper.GetMapperByMod(MapperModule.Patient).Columns.Single(c => c.Key == "Email").Value);
+                browser.Post(browser.ControlInRow(">Gender<"), "Edit");
+                browser.Post(browser.ControlInRow("uxFieldMappedValue"), "Update");
+                Assert.Equal("SEX", Mapper.GetMapperByMod(MapperModule.Patient).Columns.Single(c => c.Key == "Gender").Value);
             }
             finally
             {
@@ -263,12 +266,23 @@ namespace PribeTia.Tests
         [Fact]
         public void UsersAddsAUserAndEnablesALocation()
         {
-            var browser = SignedIn();
-            browser.Get("Users.aspx");
-            browser.Post("__EVENTTARGET", P + "test");
-            browser.Post(P + "uxFieldUserName", "frontdesk", P + "uxFieldUserPassword", "pw", P + "uxFieldNewRoleIdDropDown", "2", P + "uxCommandSaveNewUser", "Save");
-            browser.Post("__EVENTTARGET", browser.ControlInRow("frontdesk"));
-            browser.Post(P + "uxLayoutUserLocations$ctl02$uxUserEnabled", "on", P + "uxCommandSaveLocationChanges", "Save");
+            string data = _run.DataDirectory;
+            Configure(c => c.DataDirectory = data.TrimEnd('/'));
+            try
+            {
+                var browser = SignedIn();
+                browser.Get("Users.aspx");
+                browser.Post("__EVENTTARGET", P + "test");
+                Assert.Contains("alert-danger", browser.Post(P + "uxFieldUserName", "norole", P + "uxFieldUserPassword", "pw", P + "uxCommandSaveNewUser", "Save"));
+                browser.Post(P + "uxFieldUserName", "frontdesk", P + "uxFieldUserPassword", "pw", P + "uxFieldNewRoleIdDropDown", "2", P + "uxCommandSaveNewUser", "Save");
+                browser.Post("__EVENTTARGET", browser.ControlInRow("frontdesk"));
+                Assert.DoesNotContain(">pw<", browser.Html);
+                browser.Post(P + "uxLayoutUserLocations$ctl02$uxUserEnabled", "on", P + "uxCommandSaveLocationChanges", "Save");
+            }
+            finally
+            {
+                Configure(c => c.DataDirectory = data);
+            }
 
             int user = (int)_run.Sql("select Id from Users where UserName = 'frontdesk'");
             Assert.Equal(2, _run.Sql("select RoleID from Users where Id = " + user));
@@ -296,13 +310,7 @@ namespace PribeTia.Tests
         [Fact]
         public void LogViewShowsSortsViewsAndDownloads()
         {
-            string downloads = Directory.CreateDirectory(_run.Run + "/downloads").FullName;
-            using (var folders = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders"))
-            {
-                folders.SetValue("{374DE290-123F-4565-9164-39C4925E467B}", downloads);
-                folders.Flush();
-            }
-            File.WriteAllText("log.txt", "2026-12-14 06:30:23,922 [1] DEBUG - first entry\n2026-12-14 06:30:24,000 [7] ERROR - second entry\n   at its detail line\n   in /src/order-line.cs\n"
+            File.WriteAllText("log.txt", "2026-12-14 06:30:23,922 [1] DEBUG - first entry\n2026-12-14 06:30:24,000 [7] ERROR - second entry\n   at its detail line\n   in Send(List<int>) /src/order-line.cs\n"
                 + "2026-12-14 06:30:25,000 [7] INFO  - third entry" + new string('.', 100) + "\n");
             try
             {
@@ -312,11 +320,11 @@ namespace PribeTia.Tests
                 Assert.Equal("", browser.ControlInRow("first entry"));
                 browser.Post(browser.ControlInRow("second entry"), "View");
                 Assert.Contains("&nbsp;&nbsp;&nbsp;&nbsp;   at its detail line", browser.Html);
+                Assert.Contains("&nbsp;&nbsp;&nbsp;&nbsp;   in Send(List&lt;int&gt;)", browser.Html);
                 Assert.Contains("> third entry" + new string('.', 88) + "...<", browser.Html);
                 browser.Post("__EVENTTARGET", P + "uxLayoutLogGrid", "__EVENTARGUMENT", "Sort$Thread");
                 Assert.True(browser.Html.IndexOf("> first entry") < browser.Html.IndexOf("> second entry"));
-                browser.Post(P + "uxButtonDownload", "Download");
-                Assert.True(File.Exists(downloads + "/log.txt"));
+                Assert.StartsWith("2026-12-14 06:30:23,922 [1] DEBUG - first entry", browser.Post(P + "uxButtonDownload", "Download"));
             }
             finally
             {
@@ -333,6 +341,8 @@ namespace PribeTia.Tests
             Assert.Contains("<td>102</td><td>SELLAZA</td>", browser.Post(P + "uxFieldQuery", "select LENSUNIQUE, LAB from LENS_RX", P + "uxFieldQueryPassword", password, P + "uxCommandQuery", "Run"));
             Assert.Contains("Password Incorrect", browser.Post(P + "uxFieldQuery", "select LENSUNIQUE from LENS_RX", P + "uxFieldQueryPassword", "wrong", P + "uxCommandQuery", "Run"));
             Assert.Contains("Keyword \"delete\" not allowed", browser.Post(P + "uxFieldQuery", "delete from LENS_RX", P + "uxFieldQueryPassword", password, P + "uxCommandQuery", "Run"));
+            Assert.Contains("Keyword \"truncate\" not allowed", browser.Post(P + "uxFieldQuery", "truncate table LENS_RX", P + "uxFieldQueryPassword", password, P + "uxCommandQuery", "Run"));
+            Assert.Contains("<td>2 rows</td>", browser.Post(P + "uxFieldQuery", "SELECT LENSUNIQUE FROM LENS_RX", P + "uxFieldQueryPassword", password, P + "uxCommandGetRowCount", "Row count"));
         }
     }
 }

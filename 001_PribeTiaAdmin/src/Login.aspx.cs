@@ -15,8 +15,14 @@ namespace PribeTia.Admin
     {
         #region Fields (2) 
 
-        private const string SuperAdminPW = "1234";
         private const string SuperAdminUN = "SuperAdmin";
+
+        // The pass-through signs in with the super admin's password from Web.config's credentials,
+        // where user names are kept in lower case.
+        private static string SuperAdminPW
+        {
+            get { return ((AuthenticationSection)WebConfigurationManager.GetSection("system.web/authentication")).Forms.Credentials.Users[SuperAdminUN.ToLowerInvariant()].Password; }
+        }
 
         #endregion Fields 
 

@@ -22,7 +22,7 @@ namespace PribeTia.Admin
 
         #region Fields (1) 
 
-        public static int editingUserId = 0;
+        public int editingUserId = 0;
 
         #endregion Fields 
 
@@ -74,7 +74,7 @@ namespace PribeTia.Admin
             UserInfo ud = Utils.GetUserInfo(userId);
             this.spnUId.InnerText = ud.UserId.ToString();
             this.spnUN.InnerText = ud.UserName;
-            this.spnUP.InnerText = ud.UserPassword;
+            this.spnUP.InnerText = "********";
             this.spnRoleID.InnerText = ud.RoleId == 1 ? "Admin" : "User";
             this.BindLocations(userId, ud);
 
@@ -164,7 +164,7 @@ namespace PribeTia.Admin
                 StringBuilder sb = new StringBuilder(1024);
                 FileInfo xUserLocationsFileInfo = new FileInfo(xEngineConfig.DataDirectory + "\\Users");
                 sb.AppendLine("select * from ");
-                sb.AppendLine("	\"{0}Users\" [st]", xEngineConfig.DataDirectory);
+                sb.AppendLine("	\"{0}\" [st]", xUserLocationsFileInfo.FullName);
 
                 sb.AppendLine(" WHERE id > 1");
                 DataTable dt = null;
@@ -228,7 +228,7 @@ namespace PribeTia.Admin
         {
             PribeTia.Admin.Masters.SiteMaster z = this.Master as PribeTia.Admin.Masters.SiteMaster;
             if (z != null)
-                z.SetSuccessMessage(t, m);
+                z.SetDangerMessage(t, m);
         }
 
         protected void SetSucessMessage(string t, string m)
@@ -291,6 +291,11 @@ namespace PribeTia.Admin
             {
                 bool updateLoc = this.UpdateLocations();
                 bool updateUser = this.UpdateUserData();
+                if (!updateLoc)
+                {
+                    this.SetFailMessage("Locations", "The location changes were not saved.");
+                    return;
+                }
                 Response.Redirect("Users.aspx");
             }
             catch { }
@@ -298,7 +303,13 @@ namespace PribeTia.Admin
 
         protected void uxCommandSaveNewUser_Click(object sender, EventArgs e)
         {
-            this.SaveNewUserToAds(uxFieldUserName.Text.Trim(), uxFieldUserPassword.Text.Trim(), Convert.ToInt32(uxFieldNewRoleIdDropDown.SelectedValue.Trim()));
+            int roleId;
+            if (!int.TryParse(uxFieldNewRoleIdDropDown.SelectedValue.Trim(), out roleId))
+            {
+                this.SetFailMessage("Role", "Select a role for the new user.");
+                return;
+            }
+            this.SaveNewUserToAds(uxFieldUserName.Text.Trim(), uxFieldUserPassword.Text.Trim(), roleId);
             Response.Redirect("Users.aspx");
         }
 

@@ -233,6 +233,20 @@ namespace AdminHost
         public override void SendKnownResponseHeader(int index, string value) { ResponseHeaders.Add(GetKnownResponseHeaderName(index)); ResponseHeaders.Add(value); }
         public override void SendUnknownResponseHeader(string name, string value) { ResponseHeaders.Add(name); ResponseHeaders.Add(value); }
         public override void SendResponseFromMemory(byte[] data, int length) { Output.Write(data, 0, length); }
+
+        // Response.TransmitFile hands the file over here; a length of -1 means to its end.
+        public override void SendResponseFromFile(string filename, long offset, long length)
+        {
+            using (var file = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                file.Position = offset;
+                var data = new byte[length < 0 ? file.Length - offset : length];
+                int read, total = 0;
+                while (total < data.Length && (read = file.Read(data, total, data.Length - total)) > 0)
+                    total += read;
+                Output.Write(data, 0, total);
+            }
+        }
         public override void EndOfRequest() { Done.Set(); }
     }
 }

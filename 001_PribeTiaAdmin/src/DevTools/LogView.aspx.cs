@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -10,7 +9,6 @@ using System.Reflection;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Microsoft.Win32;
 using PribeTia.Models;
 
 namespace PribeTia.Admin.DevTools
@@ -97,28 +95,17 @@ namespace PribeTia.Admin.DevTools
 
         protected void uxButtonDownload_OnClick(object sender, EventArgs e)
         {
-            string downloadsPath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "{374DE290-123F-4565-9164-39C4925E467B}", String.Empty).ToString();
-            string destinationFile = downloadsPath + "\\" + "log.txt";
-            try
-            {
-                File.Copy("log.txt", destinationFile);
-            }
-            catch (IOException)
-            {
-                int count = 1;
-
-                while (File.Exists(destinationFile))
-                {
-                    string tempFileName = string.Format("{0}({1})", "log", count++);
-                    destinationFile = Path.Combine(downloadsPath, tempFileName + ".txt");
-                }
-                File.Copy("log.txt", destinationFile);
-            }
+            Response.ContentType = "text/plain";
+            Response.AppendHeader("Content-Disposition", "attachment; filename=log.txt");
+            Response.TransmitFile(Path.GetFullPath("log.txt"));
+            Response.End();
         }
 
         protected void uxButtonOpen_OnClick(object sender, EventArgs e)
         {
-            Process.Start("log.txt");
+            Response.ContentType = "text/plain";
+            Response.TransmitFile(Path.GetFullPath("log.txt"));
+            Response.End();
         }
 
         protected void uxLayoutLogGrid_OnSorting(object sender, GridViewSortEventArgs e)

@@ -45,7 +45,7 @@ namespace PribeTia.Admin.DevTools
                 string countQuery = this.FlatQuery;
 
                 // replace columns with count
-                countQuery = Regex.Replace(countQuery, @"(?<=select ).+?(?= from)", "count(*)");
+                countQuery = Regex.Replace(countQuery, @"(?<=select ).+?(?= from)", "count(*)", RegexOptions.IgnoreCase);
                 return countQuery;
             }
         }
@@ -68,6 +68,7 @@ namespace PribeTia.Admin.DevTools
             {
                 this.ValidateQuery();
                 rowCount = TelmeNix.Data.Odbc.Connector.ExecuteScalar<int>(DbConfiguration.CompulinkDsnConnectionString, this.CountQuery);
+                this.uxLayoutData.EmptyDataText = string.Format("{0} rows", rowCount);
             }
             catch (Exception excp)
             {
@@ -111,7 +112,7 @@ namespace PribeTia.Admin.DevTools
 
         private void ValidateQuery()
         {
-            Match commandMatch = Regex.Match(this.FlatQuery, @"(?<=^|\b)(CREATE|DROP|INSERT|UPDATE|ALTER|EXECUTE|DELETE|GRANT|REVOKE|BEGIN|COMMIT|ROLLBACK|SAVEPOINT|SET|DEBUG)(?=\b|$)", RegexOptions.IgnoreCase);
+            Match commandMatch = Regex.Match(this.FlatQuery, @"(?<=^|\b)(CREATE|DROP|INSERT|UPDATE|ALTER|EXECUTE|EXEC|TRUNCATE|DELETE|GRANT|REVOKE|BEGIN|COMMIT|ROLLBACK|SAVEPOINT|SET|DEBUG)(?=\b|$)", RegexOptions.IgnoreCase);
             if (commandMatch.Success || (this.SuperAdminOverride ?? false))
                 throw new InvalidOperationException(string.Format("Keyword \"{0}\" not allowed", commandMatch.Value));
 

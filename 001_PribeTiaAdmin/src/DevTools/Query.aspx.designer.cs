@@ -10,6 +10,8 @@ namespace PribeTia.Admin.DevTools
 
         protected global::System.Web.UI.WebControls.Button uxCommandQuery;
 
+        protected global::System.Web.UI.WebControls.Button uxCommandGetRowCount;
+
         protected global::System.Web.UI.WebControls.GridView uxLayoutData;
     }
 }

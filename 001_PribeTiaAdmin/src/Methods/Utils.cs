@@ -172,7 +172,7 @@ namespace PribeTia.Admin.Methods
                 StringBuilder sb = new StringBuilder(1024);
                 FileInfo fInfo = new FileInfo(config.DataDirectory + "\\Users");
                 sb.AppendLine("select * from ");
-                sb.AppendLine("	\"{0}Users\" [st]", config.DataDirectory);
+                sb.AppendLine("	\"{0}\" [st]", fInfo.FullName);
                 sb.AppendLine(" WHERE id = {0} ", userId);
 
                 DataTable dt = Utils.RunPribeTiaSqldt(sb.ToString());

@@ -129,7 +129,7 @@ namespace PribeTia.Admin.Orders
                 sb.AppendLine("		on (rx.PATUNIQUE = pt.PATUNIQUE)");
                 sb.AppendLine("	left join LOCATION [l]");
                 sb.AppendLine("		on (rx.ADD_LOC = l.LOCATION)");
-                sb.AppendLine("	join \"{0}\" [st]", configuration.DataDirectory + "LENS_RX_STATE");
+                sb.AppendLine("	join \"{0}\" [st]", System.IO.Path.Combine(configuration.DataDirectory, "LENS_RX_STATE"));
                 sb.AppendLine("		on (rx.LENSUNIQUE = st.LENSUNIQUE)");
                 sb.AppendLine("where");
                 sb.AppendLine("	(");
@@ -158,8 +158,10 @@ namespace PribeTia.Admin.Orders
                 {
                     historicRecords = inputSqlConnector.GetDataTable(inputSqlCommand);
                 }
-                catch
-                { }
+                catch (Exception excp)
+                {
+                    (this.Master as PribeTia.Admin.Masters.SiteMaster)?.SetAlert("danger", "Order history", System.Web.HttpUtility.HtmlEncode(excp.Message));
+                }
 
                 var historicRecordsTyped = new[] {
                     new {
@@ -252,7 +254,7 @@ namespace PribeTia.Admin.Orders
                             case ProcessingState.Success:
                                 var created = processData.SelectToken("DateCreated").Value<DateTime>();
                                 resend.Enabled =
-                                    created.Subtract(DateTimeOffset.UtcNow.UtcDateTime).TotalMinutes < -10;
+                                    created.ToUniversalTime().Subtract(DateTimeOffset.UtcNow.UtcDateTime).TotalMinutes < -10;
                                 break;
                         }
                     }

@@ -29,7 +29,7 @@ namespace PribeTia.Admin.Setup
         }
         private string ViewStateGet(string name)
         {
-            return this.ViewState[name].ToString();
+            return this.ViewState[name] as string;
         }
         protected void SaveData(string sysaRioProperty, string adsColumn)
         {
@@ -77,7 +77,8 @@ namespace PribeTia.Admin.Setup
             string lsColumName = uxLayoutGridvewMappingPairs.Rows[rowindex].Cells[0].Text;
             string sysaRioProperty = lsColumName;
 
-            string adsColumn = ViewStateGet(lsColumName);
+            // Without a change to the text there is no TextChanged value, so the box's text is kept.
+            string adsColumn = ViewStateGet(lsColumName) ?? ((TextBox)uxLayoutGridvewMappingPairs.Rows[rowindex].FindControl("uxFieldMappedValue")).Text.Trim();
 
             SaveData(sysaRioProperty, adsColumn);
 

@@ -112,8 +112,8 @@ namespace PribeTia.ControlService
         /// <summary>The orders of the enabled locations that have not been picked up.</summary>
         public static DataTable WaitingOrders(EngineConfiguration configuration)
         {
-            string[] locations = Location.GetEnabledLocations(new FileInfo(configuration.DataDirectory + "LOCATION_STATE"));
-            return Order.ListOfOrdersToProcess(locations, new FileInfo(configuration.DataDirectory + "LENS_RX_STATE"));
+            string[] locations = Location.GetEnabledLocations(new FileInfo(Path.Combine(configuration.DataDirectory, "LOCATION_STATE")));
+            return Order.ListOfOrdersToProcess(locations, new FileInfo(Path.Combine(configuration.DataDirectory, "LENS_RX_STATE")));
         }
 
         public Task PauseOrderProcessingAsync(bool pause) { return Task.Run(() => PauseOrderProcessing(pause)); }

@@ -53,7 +53,7 @@ namespace PribeTia.Models
                                 // the overflow.
                                 if(pbody.Length > 100)
                                 {
-                                    plineoverflow = s;
+                                    plineoverflow = System.Net.WebUtility.HtmlEncode(s);
                                     pbody = pbody.Substring(0, pbody.IndexOf(':') > 0 ? pbody.IndexOf(':') : 100);
                                     pbody = pbody + "...";
                                 }
@@ -65,14 +65,15 @@ namespace PribeTia.Models
                             else
                             {
                                 // A continuation line starts the overflow from "Mode - contents"
-                                // and adds each line after an HTML break and indent. A
+                                // and adds each line after an HTML break and indent, its text
+                                // HTML-encoded as the overflow is shown as HTML. A
                                 // continuation line before any entry throws and lands in the
                                 // catch.
                                 if(retVal.Lines[(retVal.Lines.Count - 1)].LineContentsOverflow == "")
                                 {
-                                    retVal.Lines[(retVal.Lines.Count - 1)].LineContentsOverflow = (retVal.Lines[(retVal.Lines.Count - 1)].Mode + " - " + retVal.Lines[(retVal.Lines.Count - 1)].LineContents);
+                                    retVal.Lines[(retVal.Lines.Count - 1)].LineContentsOverflow = System.Net.WebUtility.HtmlEncode(retVal.Lines[(retVal.Lines.Count - 1)].Mode + " - " + retVal.Lines[(retVal.Lines.Count - 1)].LineContents);
                                 }
-                                retVal.Lines[(retVal.Lines.Count - 1)].LineContentsOverflow = (retVal.Lines[(retVal.Lines.Count - 1)].LineContentsOverflow + "<br />&nbsp;&nbsp;&nbsp;&nbsp;" + s);
+                                retVal.Lines[(retVal.Lines.Count - 1)].LineContentsOverflow = (retVal.Lines[(retVal.Lines.Count - 1)].LineContentsOverflow + "<br />&nbsp;&nbsp;&nbsp;&nbsp;" + System.Net.WebUtility.HtmlEncode(s));
                             }
                         }
                     }
