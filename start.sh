@@ -7,7 +7,7 @@ cd "$(dirname "$0")"
 root=$(pwd)
 run=${PRIBETIA_RUN:-/tmp/pribetia}
 export MONO_IOMAP=all ODBCSYSINI=$run ODBCINI=$run/odbc.ini ADS_DATABASE_FILE=$run/practice.sqlite
-engine=$root/002_PribeTia/bin/Debug/net48
+engine=$root/PribeTia/bin/Debug/net48
 
 dotnet build PribeTia.slnx -v q -nologo
 mkdir -p "$run"
@@ -28,4 +28,4 @@ mono stubs/AdsRestApi/bin/Debug/net48/AdsRestApi.exe http://127.0.0.1:8092/ads/ 
 mono stubs/LabService/bin/Debug/net48/LabService.exe http://127.0.0.1:8091/api/ stubs/LabService/seed.json "$key" &
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 cd "$engine"
-mono PribeTia.exe "$root/001_PribeTiaAdmin/src"
+mono PribeTia.exe "$root/PribeTia.Admin/src"

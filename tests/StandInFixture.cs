@@ -36,7 +36,7 @@ namespace PribeTia.Tests
             Environment.SetEnvironmentVariable("ODBCINI", Run + "/odbc.ini");
             Environment.SetEnvironmentVariable("ADS_DATABASE_FILE", database);
 
-            File.WriteAllText(Run + "/EngineConfiguration.xml", File.ReadAllText(root + "/002_PribeTia/EngineConfiguration.xml")
+            File.WriteAllText(Run + "/EngineConfiguration.xml", File.ReadAllText(root + "/PribeTia/EngineConfiguration.xml")
                 .Replace("/tmp/pribetia/data/", DataDirectory).Replace(":8091/", ":18091/").Replace(":8092/", ":18092/").Replace(">8090<", ">" + SitePort + "<"));
             Control = Program.Control(Run + "/EngineConfiguration.xml", Site);
             _host = Program.Host(Control);
@@ -50,7 +50,7 @@ namespace PribeTia.Tests
         }
 
         public const int SitePort = 18090;
-        public static readonly string Site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_PribeTiaAdmin/src"));
+        public static readonly string Site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../PribeTia.Admin/src"));
 
         private static void Execute(string program, string arguments, string input)
         {

@@ -20,7 +20,7 @@ namespace PribeTia
         public static void Main(string[] args)
         {
             log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config")));
-            string siteDirectory = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_PribeTiaAdmin/src");
+            string siteDirectory = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../PribeTia.Admin/src");
             EngineControl control = Control(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EngineConfiguration.xml"), siteDirectory);
             ServiceHost host = Host(control);
             StartAdmin(siteDirectory, control.GetConfiguration());
