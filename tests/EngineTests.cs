@@ -203,7 +203,7 @@ namespace PribeTia.Tests
             var second = ConnectQuery.SaveNewQuery(first, 2, "select 'b' from LENS_RX");
             Assert.Equal(second.Id, ConnectQuery.GetActiveQueryByType(2).Id);
             Assert.Equal("select 'b' from LENS_RX", ConnectQuery.GetActiveQueryByType(2).QueryString);
-            Assert.False(ConnectQuery.GetQuerybyId(first.Id).IsActive);
+            Assert.False(ConnectQuery.GetQueryById(first.Id).IsActive);
         }
     }
 }

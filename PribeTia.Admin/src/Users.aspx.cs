@@ -43,7 +43,7 @@ namespace PribeTia.Admin
 
             if (0 < usrLocs.Count || 0 < allLocs.Count)
             {
-                var merg = MergUsersLocations(allLocs, usrLocs);
+                var merg = MergeUsersLocations(allLocs, usrLocs);
                 if (0 < merg.Count)
                 {
                     this.uxLayoutUserLocations.DataSource = merg;
@@ -69,7 +69,7 @@ namespace PribeTia.Admin
 
         protected void BindUserData(int userId)
         {
-            this.HideAllPannels();
+            this.HideAllPanels();
             this.pnlEditUser.Visible = true;
             UserInfo ud = Utils.GetUserInfo(userId);
             this.spnUId.InnerText = ud.UserId.ToString();
@@ -81,7 +81,7 @@ namespace PribeTia.Admin
         }
 
 
-        protected static bool AddUserLocationPermissions(int calsaToId, int userId)
+        protected static bool AddUserLocationPermissions(int locationId, int userId)
         {
             EngineConfiguration xEngineConfig = null;
             using (EngineControlServiceClient xClient = EngineControlServiceClient.Create())
@@ -95,7 +95,7 @@ namespace PribeTia.Admin
             sb.AppendLine(" INSERT INTO ");
             sb.AppendLine(" \"{0}\"", xUserLocationsFileInfo.FullName);
             sb.AppendLine(" (UserId, LocationID, IsActive) ");
-            sb.AppendLine(" VALUES ({0},{1},1) ", userId, calsaToId);
+            sb.AppendLine(" VALUES ({0},{1},1) ", userId, locationId);
             bool retval = Utils.RunPribeTiaSqlbool(sb.ToString());
             return retval;
 
@@ -162,9 +162,9 @@ namespace PribeTia.Admin
             using (Connector xConnector = new Connector(DbConfiguration.PribeTiaConnectionString))
             {
                 StringBuilder sb = new StringBuilder(1024);
-                FileInfo xUserLocationsFileInfo = new FileInfo(xEngineConfig.DataDirectory + "\\Users");
+                FileInfo xUsersFileInfo = new FileInfo(xEngineConfig.DataDirectory + "\\Users");
                 sb.AppendLine("select * from ");
-                sb.AppendLine("	\"{0}\" [st]", xUserLocationsFileInfo.FullName);
+                sb.AppendLine("	\"{0}\" [st]", xUsersFileInfo.FullName);
 
                 sb.AppendLine(" WHERE id > 1");
                 DataTable dt = null;
@@ -179,7 +179,7 @@ namespace PribeTia.Admin
             }
         }
 
-        protected void HideAllPannels()
+        protected void HideAllPanels()
         {
             this.pnlAllUsers.Visible = false;
             this.pnlEditUser.Visible = false;
@@ -214,10 +214,10 @@ namespace PribeTia.Admin
             }
 
             StringBuilder sb = new StringBuilder(1024);
-            FileInfo xUserLocationsFileInfo = new FileInfo(xEngineConfig.DataDirectory + "\\Users");
+            FileInfo xUsersFileInfo = new FileInfo(xEngineConfig.DataDirectory + "\\Users");
 
             sb.AppendLine(" INSERT INTO ");
-            sb.AppendLine(" \"{0}\"", xUserLocationsFileInfo.FullName);
+            sb.AppendLine(" \"{0}\"", xUsersFileInfo.FullName);
             sb.AppendLine(" (UserName, UserPassword, RoleID, IsActive) ");
             sb.AppendLine(" VALUES ('{0}', '{1}', {2} , 1)", EscapeSqlLiteral(userName), EscapeSqlLiteral(userPassword), roleId);
             bool retval = Utils.RunPribeTiaSqlbool(sb.ToString());
@@ -231,7 +231,7 @@ namespace PribeTia.Admin
                 z.SetDangerMessage(t, m);
         }
 
-        protected void SetSucessMessage(string t, string m)
+        protected void SetSuccessMessage(string t, string m)
         {
             PribeTia.Admin.Masters.SiteMaster z = this.Master as PribeTia.Admin.Masters.SiteMaster;
             if (z != null)
@@ -369,7 +369,7 @@ namespace PribeTia.Admin
             return false;
         }
 
-        private static List<UserLocation> MergUsersLocations(List<Location> locations, List<UserLocation> userlocations)
+        private static List<UserLocation> MergeUsersLocations(List<Location> locations, List<UserLocation> userlocations)
         {
             List<UserLocation> fullData = new List<UserLocation>();
 

@@ -14,52 +14,52 @@ namespace PribeTia.Admin.Masters
 
         public bool SetSuccessMessage(string title, string mes)
         {
-            var closebehaviorVartion = "<div class=\"alert alert-success alert-dismissible fade show\" role=\"alert\">" +
+            var alertHtml = "<div class=\"alert alert-success alert-dismissible fade show\" role=\"alert\">" +
                       "  <button type=\"button\" class=\"close\" data-dismiss=\"alert\" aria-label=\"Close\">" +
                       "    <span aria-hidden=\"true\">&times;</span>" +
                       "  </button>" +
                       "  <strong>Holy guacamole!</strong> You should check in on some of those fields below." +
                       "</div>";
             RemoveCssClass(this.divMessageParent, "hidden");
-            this.divMessageChild.InnerHtml = closebehaviorVartion;
+            this.divMessageChild.InnerHtml = alertHtml;
             return true;
         }
 
         public bool SetWarningMessage(string pStrongTitle, string pWarningMessage)
         {
-            var closebehaviorVartion = "<div class=\"alert alert-warning alert-dismissible fade show\" role=\"alert\">" +
+            var alertHtml = "<div class=\"alert alert-warning alert-dismissible fade show\" role=\"alert\">" +
                       "  <button type=\"button\" class=\"close\" data-dismiss=\"alert\" aria-label=\"Close\">" +
                       "    <span aria-hidden=\"true\">&times;</span>" +
                       "  </button>" +
                       "  <strong>Holy guacamole!</strong> You should check in on some of those fields below." +   
                       "</div>";
             RemoveCssClass(this.divMessageParent, "hidden");
-            this.divMessageChild.InnerHtml = closebehaviorVartion;
+            this.divMessageChild.InnerHtml = alertHtml;
             return true;
         }
 
         public bool SetDangerMessage(string pStrongTitle, string pWarningMessage)
         {
-            var closebehaviorVartion = "<div class=\"alert alert-danger alert-dismissible fade show\" role=\"alert\">" +
+            var alertHtml = "<div class=\"alert alert-danger alert-dismissible fade show\" role=\"alert\">" +
                       "  <button type=\"button\" class=\"close\" data-dismiss=\"alert\" aria-label=\"Close\">" +
                       "    <span aria-hidden=\"true\">&times;</span>" +
                       "  </button>" +
                       "  <strong>Holy guacamole!</strong> You should check in on some of those fields below." +
                       "</div>";
             RemoveCssClass(this.divMessageParent, "hidden");
-            this.divMessageChild.InnerHtml = closebehaviorVartion;
+            this.divMessageChild.InnerHtml = alertHtml;
             return true;
         }
         public bool SetInfoMessage(string pStrongTitle, string pWarningMessage)
         {
-            var closebehaviorVartion = "<div class=\"alert alert-info alert-dismissible fade show\" role=\"alert\">" +
+            var alertHtml = "<div class=\"alert alert-info alert-dismissible fade show\" role=\"alert\">" +
                       "  <button type=\"button\" class=\"close\" data-dismiss=\"alert\" aria-label=\"Close\">" +
                       "    <span aria-hidden=\"true\">&times;</span>" +
                       "  </button>" +
                       "  <strong>Holy guacamole!</strong> You should check in on some of those fields below." +
                       "</div>";
             RemoveCssClass(this.divMessageParent, "hidden");
-            this.divMessageChild.InnerHtml = closebehaviorVartion;
+            this.divMessageChild.InnerHtml = alertHtml;
             return true;
         }
 
@@ -67,7 +67,7 @@ namespace PribeTia.Admin.Masters
         {
             var prevMessageCopy = this.divMessageChild.InnerHtml;
 
-            var closebehaviorVartion = "<div class=\"alert alert-" + bootAlertType + " alert-dismissible fade show\" role=\"alert\">" +
+            var alertHtml = "<div class=\"alert alert-" + bootAlertType + " alert-dismissible fade show\" role=\"alert\">" +
                       "  <button type=\"button\" class=\"close\" data-dismiss=\"alert\" aria-label=\"Close\">" +
                       "    <span aria-hidden=\"true\">&times;</span>" +
                       "  </button>" +
@@ -75,7 +75,7 @@ namespace PribeTia.Admin.Masters
                       "</div>";
 
             RemoveCssClass(this.divMessageParent, "hidden");
-            this.divMessageChild.InnerHtml = prevMessageCopy + closebehaviorVartion;
+            this.divMessageChild.InnerHtml = prevMessageCopy + alertHtml;
             return true;
         }
         public bool ClearAlert()

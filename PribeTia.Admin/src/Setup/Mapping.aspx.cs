@@ -34,10 +34,10 @@ namespace PribeTia.Admin.Setup
         protected void SaveData(string sysaRioProperty, string adsColumn)
         {
             var modType = (MapperModule)Enum.GetValues(typeof(MapperModule)).GetValue(uxFieldModule.SelectedIndex);
-            var currenMapper1 = Mapper.GetMapperByMod(modType);
-            var currenMapper2 = Mapper.UpdateMapper(currenMapper1, sysaRioProperty, adsColumn);
+            var currentMapper = Mapper.GetMapperByMod(modType);
+            var updatedMapper = Mapper.UpdateMapper(currentMapper, sysaRioProperty, adsColumn);
 
-            Mapper.SaveMappings(currenMapper2);
+            Mapper.SaveMappings(updatedMapper);
         }
         #endregion
         #region Events
@@ -74,11 +74,11 @@ namespace PribeTia.Admin.Setup
         protected void OnUpdate(object sender, EventArgs e)
         {
             int rowindex = uxLayoutGridvewMappingPairs.EditIndex;
-            string lsColumName = uxLayoutGridvewMappingPairs.Rows[rowindex].Cells[0].Text;
-            string sysaRioProperty = lsColumName;
+            string columnName = uxLayoutGridvewMappingPairs.Rows[rowindex].Cells[0].Text;
+            string sysaRioProperty = columnName;
 
             // Without a change to the text there is no TextChanged value, so the box's text is kept.
-            string adsColumn = ViewStateGet(lsColumName) ?? ((TextBox)uxLayoutGridvewMappingPairs.Rows[rowindex].FindControl("uxFieldMappedValue")).Text.Trim();
+            string adsColumn = ViewStateGet(columnName) ?? ((TextBox)uxLayoutGridvewMappingPairs.Rows[rowindex].FindControl("uxFieldMappedValue")).Text.Trim();
 
             SaveData(sysaRioProperty, adsColumn);
 
@@ -101,8 +101,8 @@ namespace PribeTia.Admin.Setup
         {
             int rowindex = uxLayoutGridvewMappingPairs.EditIndex;
             GridViewRow row = uxLayoutGridvewMappingPairs.Rows[rowindex];
-            string lsColumName = row.Cells[0].Text;
-            string sysaRioProperty = lsColumName;
+            string columnName = row.Cells[0].Text;
+            string sysaRioProperty = columnName;
 
             var lsTextBox = (TextBox)row.FindControl("uxFieldMappedValue");
             string adsColumn = lsTextBox.Text.Trim();

@@ -16,7 +16,7 @@ public partial class Nav : System.Web.UI.UserControl
     }
 
     /// <summary>
-    /// Confrim if User has access and select the nav to load
+    /// Confirm if User has access and select the nav to load
     /// </summary>
     protected void CheckSession()
     {
@@ -48,7 +48,7 @@ public partial class Nav : System.Web.UI.UserControl
         }
     }
     /// <summary>
-    /// Check if Location avalsabe in session to load list of location defines. if not found it will redirect to login page.
+    /// Check if Location available in session to load list of location defines. if not found it will redirect to login page.
     /// </summary>
     protected void CheckLocations()
     {

@@ -15,17 +15,17 @@ namespace PribeTia.Models
         public int NewExamId { get; set; }
 
         /// <summary>
-        /// The patient row is read but never copied onto the result, so only ExamUnique is set. An
+        /// The exam row is read but never copied onto the result, so only ExamUnique is set. An
         /// exam with no row throws from the [0] index.
         /// </summary>
         public static Exam PopulateExam(int examUnique)
         {
-            dynamic pt = GetPatientAsDynamic(examUnique);
+            dynamic exam = GetExamAsDynamic(examUnique);
             Exam item = new Exam { ExamUnique = examUnique };
             return item;
         }
 
-        private static dynamic GetPatientAsDynamic(int examUnique)
+        private static dynamic GetExamAsDynamic(int examUnique)
         {
             AdsConnector adsConn = new AdsConnector
             {

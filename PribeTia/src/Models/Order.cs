@@ -110,7 +110,7 @@ namespace PribeTia.Models
             dynamic OrderAsDynamic = GetOrderAsDynamic(lensUnique);
             var osLine = OrderLine.PopulateLineData(OrderAsDynamic, "OS");
             var odLine = OrderLine.PopulateLineData(OrderAsDynamic, "OD");
-            Patient patient = Patient.PopulatPatient(patUnique);
+            Patient patient = Patient.PopulatePatient(patUnique);
             // Column names come from the OrderHeader mapper; if a key is missing the indexer
             // receives null.
             var location = Location.PopulateLocationABCD(TelmeNix.DBNull.ToString(OrderAsDynamic[orderHeaderMapper.Columns.FirstOrDefault(t => t.Key == "LocationId")?.Value]));

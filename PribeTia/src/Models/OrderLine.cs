@@ -84,7 +84,7 @@ namespace PribeTia.Models
                 // The product name is URL-encoded because it goes into the query string as is.
                 ol.ConfigurationRangesResponse = ApiConnector.Request<ConfigurationRanges>("ProductConfigurations/Ranges/?myId=" + HttpUtility.UrlEncode(ol.ProductName));
 
-                ol = GetValidationErros(ol);
+                ol = GetValidationErrors(ol);
 
                 // The configuration and prescription are built only from values that passed
                 // validation, some of which were defaulted above.
@@ -112,7 +112,7 @@ namespace PribeTia.Models
         /// the service offers exactly one value. An empty list is reported with the same message as
         /// a list of several.
         /// </summary>
-        private static OrderLine GetValidationErros(OrderLine ol)
+        private static OrderLine GetValidationErrors(OrderLine ol)
         {
             List<string> validationErrors = new List<string>();
             ConfigurationRanges responseRanges = ol.ConfigurationRangesResponse.Result;

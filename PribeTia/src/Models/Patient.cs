@@ -24,7 +24,7 @@ namespace PribeTia.Models
         /// Creates the person and the patient remotely on every call, so calling it twice for one
         /// patient sends both creation requests again.
         /// </summary>
-        public static Patient PopulatPatient(int patUnique)
+        public static Patient PopulatePatient(int patUnique)
         {
             var mapperPat = Mapper.GetMapperByMod(MapperModule.Patient);
             var mapperShipToPat = Mapper.GetMapperByMod(MapperModule.ShipToPat);

@@ -13,7 +13,7 @@ namespace PribeTia.Models
     public class Person
     {
         /// <summary>
-        /// Persoon ID type of value
+        /// Person ID type of value
         /// </summary>
         public int PeopleId { get; set; }
         /// <summary>

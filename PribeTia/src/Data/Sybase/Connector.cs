@@ -33,7 +33,7 @@ namespace PribeTia.Data.Sybase
         private string ApplicationName { get; set; }
         protected string ConnectionString { get; set; }
 
-        #region Contructor/Destructor
+        #region Constructor/Destructor
         /// <summary>
         /// The finalizer passes false, so a connection never disposed by its owner is left to its
         /// own finalizer and not closed here.

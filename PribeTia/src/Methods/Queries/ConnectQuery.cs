@@ -49,7 +49,7 @@ namespace PribeTia.Methods.Queries
             ConnectQuery q = LoadQueryObject(qdt);
             return q;
         }
-        public static ConnectQuery GetQuerybyId(int queryId)
+        public static ConnectQuery GetQueryById(int queryId)
         {
             DataTable qdt = SelectQueryById(queryId);
             ConnectQuery q = LoadQueryObject(qdt);
