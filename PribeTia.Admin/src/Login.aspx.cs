@@ -48,8 +48,7 @@ namespace PribeTia.Admin
             {
                 FormsAuthentication.RedirectFromLoginPage(un, true);
 
-                var NickName = un.ToString();
-                Session["Locations"] = WebConfigurationManager.AppSettings[NickName].ToString();
+                Session["Locations"] = WebConfigurationManager.AppSettings[un].ToString();
                 Session["Test"] = "Testing"; 
 
                 Session.Add("Username", un);

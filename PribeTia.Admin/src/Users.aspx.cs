@@ -96,16 +96,13 @@ namespace PribeTia.Admin
             sb.AppendLine(" \"{0}\"", xUserLocationsFileInfo.FullName);
             sb.AppendLine(" (UserId, LocationID, IsActive) ");
             sb.AppendLine(" VALUES ({0},{1},1) ", userId, locationId);
-            bool retval = Utils.RunPribeTiaSqlbool(sb.ToString());
-            return retval;
+            return Utils.RunPribeTiaSqlbool(sb.ToString());
 
         }
 
         protected void DisplayAllUsers()
         {
-            DataTable dt = this.GetUsers();
-            DataTable ndt = RemoveColumns(dt);
-            this.uxLayoutUsers.DataSource = ndt;
+            this.uxLayoutUsers.DataSource = RemoveColumns(this.GetUsers());
             this.uxLayoutUsers.DataBind();
         }
 
@@ -141,14 +138,12 @@ namespace PribeTia.Admin
 
             DataTable dt = this.GetLocationsDtByUserId(userId);
 
-            var locs = dt.Rows.Cast<DataRow>().Select(dr => new UserLocation
+            return dt.Rows.Cast<DataRow>().Select(dr => new UserLocation
             {
                 MyId = (int)dr["LocationId"],
                 UserEnabled = (bool?)dr["IsActive"],
                 UserLocationId = (int?)dr["Id"]
             }).ToList();
-
-            return locs;
         }
 
         protected DataTable GetUsers()
@@ -200,8 +195,7 @@ namespace PribeTia.Admin
             sb.AppendLine(" DELETE FROM ");
             sb.AppendLine(" \"{0}\"", xUserLocationsFileInfo.FullName);
             sb.AppendLine(" where id = {0} ", userLocationId);
-            bool retval = Utils.RunPribeTiaSqlbool(sb.ToString());
-            return retval;
+            return Utils.RunPribeTiaSqlbool(sb.ToString());
         }
 
         protected bool SaveNewUserToAds(string userName, string userPassword, int roleId)
@@ -220,8 +214,7 @@ namespace PribeTia.Admin
             sb.AppendLine(" \"{0}\"", xUsersFileInfo.FullName);
             sb.AppendLine(" (UserName, UserPassword, RoleID, IsActive) ");
             sb.AppendLine(" VALUES ('{0}', '{1}', {2} , 1)", EscapeSqlLiteral(userName), EscapeSqlLiteral(userPassword), roleId);
-            bool retval = Utils.RunPribeTiaSqlbool(sb.ToString());
-            return retval;
+            return Utils.RunPribeTiaSqlbool(sb.ToString());
         }
 
         protected void SetFailMessage(string t, string m)
@@ -290,7 +283,7 @@ namespace PribeTia.Admin
             try
             {
                 bool updateLoc = this.UpdateLocations();
-                bool updateUser = this.UpdateUserData();
+                this.UpdateUserData();
                 if (!updateLoc)
                 {
                     this.SetFailMessage("Locations", "The location changes were not saved.");

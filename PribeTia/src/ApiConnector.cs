@@ -115,7 +115,7 @@ namespace PribeTia
 
             // Setup Service Headers
             req.Headers.Add("x-api-key", apiKey.ToString());
-            req.Headers.Add("x-api-version", apiVersion.ToString());
+            req.Headers.Add("x-api-version", apiVersion);
 
             if (ApplicationVersion != null)
                 req.Headers.Add("x-application-version", ApplicationVersion.ToString());
@@ -168,7 +168,7 @@ namespace PribeTia
             {
                 // This dereferences result. It is null when a successful response body fails to
                 // parse as JSON.
-                if (result.StatusCode != 0)
+                if (result.StatusCode != StatusCode.Success)
                 {
                     // Error occurred, write to the screen and throw an exception
                     Console.ForegroundColor = ConsoleColor.Red;

@@ -41,10 +41,7 @@ namespace PribeTia
             using (var c = ControlService.EngineControlServiceClient.Create())
             {
                 ControlService.EngineConfiguration conf = c.GetConfiguration();
-                // The flag goes through TelmeNix.DBNull.ToBoolean rather than a direct cast, so a
-                // missing value is handled by that helper.
-                bool writeDebug = TelmeNix.DBNull.ToBoolean(conf.Log4NetDebug);
-                if (writeDebug)
+                if (conf.Log4NetDebug)
                 {
                     Logger.Debug(s);
                 }

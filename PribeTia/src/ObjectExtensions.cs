@@ -20,9 +20,7 @@ namespace PribeTia
         {
             string node = obj.GetType().ToString();
             string json = JsonConvert.SerializeObject(obj);
-            XmlDocument doc = new XmlDocument();
-            doc = JsonConvert.DeserializeXmlNode(json, node);
-            return doc;
+            return JsonConvert.DeserializeXmlNode(json, node);
         }
     }
 }

@@ -74,7 +74,6 @@ namespace PribeTia.Admin.DevTools
 
         protected void OnViewClick(object sender, GridViewEditEventArgs e)
         {
-            Control control = (Control)sender;
             GridViewRow row = uxLayoutLogGrid.Rows[e.NewEditIndex];
             
             StringWriter sw = new StringWriter();
@@ -114,15 +113,12 @@ namespace PribeTia.Admin.DevTools
             if (logFile.Lines.Count > 0)
             {
 
-                List<LogLine> myLogLines = new List<LogLine>();
-
-                var logTypes = typeof(LogLine);
-                PropertyInfo sortProperty = logTypes.GetProperty(e.SortExpression);
+                PropertyInfo sortProperty = typeof(LogLine).GetProperty(e.SortExpression);
 
                 _sortDirection = ViewState["SortDirection"] as string;
                 SetSortDirection(_sortDirection);
                 ViewState["SortDirection"] = _sortDirection;
-                myLogLines = _sortDirection == "ASC"
+                List<LogLine> myLogLines = _sortDirection == "ASC"
                     ? logFile.Lines.OrderBy(o => sortProperty.GetValue(o, null)).ToList()
                     : logFile.Lines.OrderByDescending(o => sortProperty.GetValue(o, null)).ToList();
 

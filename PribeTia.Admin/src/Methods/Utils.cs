@@ -157,8 +157,7 @@ namespace PribeTia.Admin.Methods
             sb.AppendLine(" SELECT * FROM  ");
             sb.AppendLine(" \"{0}\"", fInfo.FullName);
             sb.AppendLine(" WHERE ID > 1");
-            DataTable dt = RunPribeTiaSqldt(sb.ToString());
-            return dt;
+            return RunPribeTiaSqldt(sb.ToString());
         }
 
         public static UserInfo GetUserInfo(int userId)

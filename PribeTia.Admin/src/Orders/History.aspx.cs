@@ -27,9 +27,7 @@ namespace PribeTia.Admin.Orders
         {
             get
             {
-                var value = false;
-                value = TelmeNix.DBNull.ToString(Request.QueryString["o"]).ToBoolean();
-                return value;
+                return TelmeNix.DBNull.ToString(Request.QueryString["o"]).ToBoolean();
             }
         }
 
@@ -88,7 +86,7 @@ namespace PribeTia.Admin.Orders
         {
             var visibleProcessStates = Enum.GetValues(typeof(ProcessingState))
                 .OfType<ProcessingState>()
-                .Where(l => !(new[] { 1, 2, -1 }).Contains((int)l))
+                .Where(l => !(new[] { ProcessingState.MarkedForPickup, ProcessingState.Transmitting, ProcessingState.Unknown }).Contains(l))
                 .OrderBy(l => (int)l);
 
             uxFieldVisibilityOptions.DataSource = visibleProcessStates.ToDictionary(k => k.ToString(), v => v.ToString());

@@ -47,9 +47,7 @@ namespace PribeTia.Admin.Setup
             if (!this.Page.IsPostBack)
             {
                 //Fill Module combo with module names
-                List<string> combovalues = Enum.GetNames(typeof(MapperModule)).ToList();
-
-                foreach (string val in combovalues)
+                foreach (string val in Enum.GetNames(typeof(MapperModule)))
                 {
                     ListItem item = new ListItem(val, uxFieldModule.Items.Count.ToString());
                     uxFieldModule.Items.Add(item);
@@ -74,11 +72,10 @@ namespace PribeTia.Admin.Setup
         protected void OnUpdate(object sender, EventArgs e)
         {
             int rowindex = uxLayoutGridvewMappingPairs.EditIndex;
-            string columnName = uxLayoutGridvewMappingPairs.Rows[rowindex].Cells[0].Text;
-            string sysaRioProperty = columnName;
+            string sysaRioProperty = uxLayoutGridvewMappingPairs.Rows[rowindex].Cells[0].Text;
 
             // Without a change to the text there is no TextChanged value, so the box's text is kept.
-            string adsColumn = ViewStateGet(columnName) ?? ((TextBox)uxLayoutGridvewMappingPairs.Rows[rowindex].FindControl("uxFieldMappedValue")).Text.Trim();
+            string adsColumn = ViewStateGet(sysaRioProperty) ?? ((TextBox)uxLayoutGridvewMappingPairs.Rows[rowindex].FindControl("uxFieldMappedValue")).Text.Trim();
 
             SaveData(sysaRioProperty, adsColumn);
 
@@ -101,12 +98,11 @@ namespace PribeTia.Admin.Setup
         {
             int rowindex = uxLayoutGridvewMappingPairs.EditIndex;
             GridViewRow row = uxLayoutGridvewMappingPairs.Rows[rowindex];
-            string columnName = row.Cells[0].Text;
-            string sysaRioProperty = columnName;
+            string sysaRioProperty = row.Cells[0].Text;
 
             var lsTextBox = (TextBox)row.FindControl("uxFieldMappedValue");
             string adsColumn = lsTextBox.Text.Trim();
-            ViewStateSet(row.Cells[0].Text, adsColumn);
+            ViewStateSet(sysaRioProperty, adsColumn);
         }
         #endregion Events
     }

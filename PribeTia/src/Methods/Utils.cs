@@ -203,8 +203,7 @@ namespace PribeTia.Methods
             // Only roles with ID above 1 are returned.
             sql.AppendLine(" WHERE ID > 1");
 
-            DataTable dt = RunPribeTiaSqldt(sql.ToString());
-            return dt;
+            return RunPribeTiaSqldt(sql.ToString());
         }
 
         public static UserInfo GetUserInfo(int userId)

@@ -41,8 +41,7 @@ namespace PribeTia.Models
 
         public static Exam PostSellazaExam(string examDate)
         {
-            Exam retVal = BuildSellazaExamRequest(examDate);
-            return retVal;
+            return BuildSellazaExamRequest(examDate);
         }
 
         private static Exam BuildSellazaExamRequest(string examDate)

@@ -72,9 +72,7 @@ namespace PribeTia.Models
             AdsResponse adsResponse = AdsConnector.MakeAdsCall(connectionDetails);
 
             // Only the first row of the ABCD reply is used; an empty result list throws here.
-            dynamic result = adsResponse.ParsedResult.d.results[0];
-
-            return result;
+            return adsResponse.ParsedResult.d.results[0];
         }
 
         private static BasicResponse<LocationResult> GetSellazaLocationData(string myOriginatingLocationId)
@@ -91,10 +89,6 @@ namespace PribeTia.Models
 
         public static string[] GetEnabledLocations(FileInfo locationState)
         {
-            string constr = Data.Sybase.DbConfiguration.CompulinkDsnConnectionString;
-
-            DataTable dt = null;
-
             StringBuilder sql = new StringBuilder(1024);
             sql.AppendLine("select");
             sql.AppendLine("	l.LOCATION, st.EnableOrderProcessing");
@@ -108,12 +102,12 @@ namespace PribeTia.Models
             sql.AppendLine("where");
             sql.AppendLine("	st.EnableOrderProcessing = 1");
 
-            dt = Connector.GetDataTable(Data.Sybase.DbConfiguration.CompulinkDsnConnectionString, sql);
+            DataTable dt = Connector.GetDataTable(Data.Sybase.DbConfiguration.CompulinkDsnConnectionString, sql);
 
             // Blank or null LOCATION values are dropped, so a row with no location name never
             // appears in the result.
             var selected = dt.Rows.Cast<DataRow>()
-                .Select(l => ((string)DBNull.ToString(l["LOCATION"])))
+                .Select(l => DBNull.ToString(l["LOCATION"]))
                 .Where(l => !string.IsNullOrWhiteSpace(l))
                 .ToArray();
 

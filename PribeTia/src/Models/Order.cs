@@ -48,10 +48,9 @@ namespace PribeTia.Models
         /// </summary>
         public static Order ProcessOrder(int? stateId, int? billUnique, int lensUnique, int patUnique, int jobUnique)
         {
-            Order order = new Order();
             try
             {
-                order = Order.GetOrderData(stateId, billUnique, lensUnique, patUnique, jobUnique);
+                Order order = Order.GetOrderData(stateId, billUnique, lensUnique, patUnique, jobUnique);
                 // A null stateId falls back to the LENS_RX_STATE row for this lens, so the
                 // prescription update can still be tied to a state row.
                 order.StateId = order.StateId ?? Order.GetLensRxStateId(order.LensUnique);
@@ -155,9 +154,7 @@ namespace PribeTia.Models
             order.OrderExam = Exam.PostSellazaExam(order.ExamDate);
             // Shipping is built last because it reads the order's patient, location and ShipToPat
             // already set above.
-            Shipping shipping = Shipping.PopulateShipping(order);
-
-            order.OrderShipping = shipping;
+            order.OrderShipping = Shipping.PopulateShipping(order);
 
             return order;
         }
@@ -175,15 +172,13 @@ namespace PribeTia.Models
             };
             AdsResponse lensRxs = AdsConnector.MakeAdsCall(conn);
             Log4Net.LogDebug("GetOrderAsDynamic adsResp: " + lensRxs.ToJson());
-            var lensData = lensRxs.ParsedResult.d.results[0];
-            return lensData;
+            return lensRxs.ParsedResult.d.results[0];
         }
 
         private static int SendOrderHeaderRequest(Order o)
         {
             // JobUnique goes to the lab as the order reference, so the lab order can be traced
             // back to the job.
-            BasicResponse<int> orderHeaderResponse = null;
             var request = new OrderHeaderRequest
             {
                 EmployeeId = 1,
@@ -195,10 +190,7 @@ namespace PribeTia.Models
                 Reference = o.JobUnique.ToString(),
             };
 
-            string urlParms = $"OrderHeaders/";
-            orderHeaderResponse = ApiConnector.Request<int>(urlParms, HttpMethod.Post, request);
-            int retVal = orderHeaderResponse.Result;
-            return retVal;
+            return ApiConnector.Request<int>("OrderHeaders/", HttpMethod.Post, request).Result;
         }
 
         /// <summary>
@@ -213,8 +205,7 @@ namespace PribeTia.Models
             sql.AppendLine("	LENS_RX_STATE [st]");
             sql.AppendLine("where");
             sql.AppendLine($"	st.LENSUNIQUE = {lensUnique};");
-            int? retVal = ((TelmeNix.DBNull.ToNullableInt32(Connector.ExecuteScalar(DbConfiguration.PribeTiaConnectionString, sql))) ?? null);
-            return retVal;
+            return TelmeNix.DBNull.ToNullableInt32(Connector.ExecuteScalar(DbConfiguration.PribeTiaConnectionString, sql));
         }
 
         /// <summary>

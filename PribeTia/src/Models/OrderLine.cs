@@ -70,7 +70,7 @@ namespace PribeTia.Models
             {
                 OrderLine ol = new OrderLine();
                 ol.Oculus = oculus;
-                ol.ProductName = DBNull.ToString(o[linePrefix + "_NAME"], (string)null).Trim();
+                ol.ProductName = DBNull.ToString(o[linePrefix + "_NAME"], null).Trim();
                 ol.Quantity = quantity;
                 ol.BaseCurve = DBNull.ToNullableDecimal(DBNull.ToString(o[linePrefix + "_BC"]).Trim());
                 ol.Diameter = DBNull.ToNullableDecimal(DBNull.ToString(o[linePrefix + "_DIA"]).Trim());
@@ -246,7 +246,7 @@ namespace PribeTia.Models
         /// </summary>
         private static ExplicitConfiguration BuildExplicitConfiguration(OrderLine ol)
         {
-            ExplicitConfiguration ec = new ExplicitConfiguration()
+            return new ExplicitConfiguration()
             {
                 AddPower = ol.AddPower,
                 AddPowerName = ol.AddPowerName,
@@ -259,8 +259,6 @@ namespace PribeTia.Models
                 MultifocalName = (ol.MultiFocalName != null) ? ol.MultiFocalName.Trim() : ol.MultiFocalName,
                 Sphere = ol.Sphere.Value,
             };
-
-            return ec;
         }
 
       
@@ -344,13 +342,11 @@ namespace PribeTia.Models
 
         private static PrescriptionRequest BuildPrescriptionRequest(ExplicitConfiguration ec, string oculus)
         {
-            PrescriptionRequest pr = new PrescriptionRequest()
+            return new PrescriptionRequest()
             {
                 ExplicitConfiguration = ec,
                 Oculus = oculus
             };
-
-            return pr;
         }
 
         /// <summary>
@@ -359,12 +355,7 @@ namespace PribeTia.Models
         /// </summary>
         private static int? SendPrescriptionRequest(PrescriptionRequest pr)
         {
-            BasicResponse<int> bRespPr = null;
-
-            bRespPr = ApiConnector.Request<int>("Prescriptions/", method: HttpMethod.Post, messageBody: pr);
-            int prId = bRespPr.Result;
-
-            return prId;
+            return ApiConnector.Request<int>("Prescriptions/", method: HttpMethod.Post, messageBody: pr).Result;
         }
     }
 }

@@ -56,16 +56,15 @@ namespace PribeTia.Models
                 CellPhone = PribeTia.Models.Phone.LoadPhone(PhoneType.Cell, cellPhone)
             };
 
-            Patient p = patient;
-            // AddNewPatient reads p.NewPersonId, so the person must be created before the patient;
+            // AddNewPatient reads patient.NewPersonId, so the person must be created before the patient;
             // swapping these two lines would send a zero PersonId.
-            p.NewPersonId = Patient.AddNewPerson(p);
-            p.NewPatientId = Patient.AddNewPatient(p);
+            patient.NewPersonId = Patient.AddNewPerson(patient);
+            patient.NewPatientId = Patient.AddNewPatient(patient);
             // Addresses are read back by person id, so they reflect what the service stored for
             // that person, including any held before this run.
-            p.SellazaAddressResults = GetSellazaAddressResults(p.NewPersonId);
+            patient.SellazaAddressResults = GetSellazaAddressResults(patient.NewPersonId);
 
-            return p;
+            return patient;
         }
 
         private static dynamic GetPatientAsDynamic(int patUnique)
@@ -77,9 +76,7 @@ namespace PribeTia.Models
             AdsResponse response = Methods.AdsConnector.MakeAdsCall(c);
 
             // Only the first row of the query result is used; an empty result list throws here.
-            dynamic patient = response.ParsedResult.d.results[0];
-
-            return patient;
+            return response.ParsedResult.d.results[0];
         }
 
         private static int AddNewPatient(Patient p)
@@ -98,7 +95,7 @@ namespace PribeTia.Models
 
             // A StatusCode of 0 is the only result treated as a fresh insert; every other code
             // either resolves to an existing patient or throws.
-            if (response.StatusCode == 0)
+            if (response.StatusCode == StatusCode.Success)
             {
                 patientId = response.Result;
 
@@ -108,7 +105,7 @@ namespace PribeTia.Models
             else
             {
                 // Exception likely: StatusCode: 3, StatusGroup: "PAT"
-                if (response.StatusCode == 3 && response.StatusGroup == "PAT")
+                if (response.StatusCode == StatusCode.Informational && response.StatusGroup == "PAT")
                 {
                     // When the service reports the patient already exists, the first entry of
                     // Details is taken as the existing patient id, and that patient is reused
@@ -133,11 +130,7 @@ namespace PribeTia.Models
 
         public static SysaRio.Api.DataTransfer.AddressResult[] GetSellazaAddressResults(int newPersonId)
         {
-            BasicResponse<SysaRio.Api.DataTransfer.AddressResult[]> response = ApiConnector.Request<SysaRio.Api.DataTransfer.AddressResult[]>($"People/{newPersonId}/Addresses/");
-
-            SysaRio.Api.DataTransfer.AddressResult[] results = response.Result;
-
-            return results;
+            return ApiConnector.Request<SysaRio.Api.DataTransfer.AddressResult[]>($"People/{newPersonId}/Addresses/").Result;
         }
     }
 }

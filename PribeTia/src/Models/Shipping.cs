@@ -95,7 +95,6 @@ namespace PribeTia.Models
         {
             int id = 0;
             AddressResult shipping_address = s.ShippingAddress;
-            int SellazaPersonId = o.Patient.NewPersonId;
 
             // Match the address we have with one of the users results
             foreach (AddressResult ar in o.Location.SellazaAddressResults)
@@ -130,20 +129,15 @@ namespace PribeTia.Models
 
         static AddressResult BuildAddressResult(Address a)
         {
-            AddressResult ar = null;
             // Every shipping address is sent with type 7, country code 840 and IsShipping set. Its
             // lines are copied from AddressList, so a null list would throw here.
-            AddressResult a1 = new AddressResult
+            return new AddressResult
             {
                 AddressTypeId = 7,
                 CountryCode = 840,
                 IsShipping = true,
                 Lines = a.AddressList.ToArray()
             };
-
-            ar = a1;
-
-            return ar;
         }
     }
 }

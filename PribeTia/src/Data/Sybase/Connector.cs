@@ -116,7 +116,7 @@ namespace PribeTia.Data.Sybase
             DataTable dt = null;
             using (var connector = new Connector(connectionString))
             {
-                dt = connector.GetDataTable(adsC as IDbCommand);
+                dt = connector.GetDataTable(adsC);
             }
             return dt;
         }
@@ -141,7 +141,7 @@ namespace PribeTia.Data.Sybase
             AdsCommand adsC = dbC as AdsCommand;
             if (adsC == null)
                 throw new InvalidOperationException("Ads Connector expects AdsCommand");
-            bool assigned = AssignAdsConnection(adsC);
+            AssignAdsConnection(adsC);
             AdsDataAdapter adapter = new AdsDataAdapter(adsC);
             DataSet ds = new DataSet();
             adapter.Fill(ds);
@@ -163,7 +163,7 @@ namespace PribeTia.Data.Sybase
             DataSet ds = null;
             using (var connector = new Connector(connectionString))
             {
-                ds = connector.GetDataSet(adsC as IDbCommand);
+                ds = connector.GetDataSet(adsC);
             }
             return ds;
         }
@@ -183,11 +183,9 @@ namespace PribeTia.Data.Sybase
             AdsCommand adsC = dbC as AdsCommand;
             if (adsC == null)
                 throw new InvalidOperationException("Ads Connector expects AdsCommand");
-            bool assigned = AssignAdsConnection(adsC);
+            AssignAdsConnection(adsC);
 
-            object obj = adsC.ExecuteScalar();
-
-            return obj;
+            return adsC.ExecuteScalar();
         }
 
         public T ExecuteScalar<T>(System.Text.StringBuilder sql)
@@ -228,7 +226,7 @@ namespace PribeTia.Data.Sybase
             object ret = null;
             using (var connector = new Connector(connectionString))
             {
-                ret = connector.ExecuteScalar(adsC as IDbCommand);
+                ret = connector.ExecuteScalar(adsC);
             }
             return ret;
         }
@@ -246,7 +244,7 @@ namespace PribeTia.Data.Sybase
             T ret = default(T);
             using (var connector = new Connector(connectionString))
             {
-                ret = connector.ExecuteScalar<T>(adsC as IDbCommand);
+                ret = connector.ExecuteScalar<T>(adsC);
             }
             return ret;
         }
@@ -266,11 +264,9 @@ namespace PribeTia.Data.Sybase
             AdsCommand adsC = dbC as AdsCommand;
             if (adsC == null)
                 throw new InvalidOperationException("Ads Connector expects AdsCommand");
-            bool connSet = AssignAdsConnection(adsC);
+            AssignAdsConnection(adsC);
 
-            var ret = adsC.ExecuteNonQuery();
-
-            return ret;
+            return adsC.ExecuteNonQuery();
         }
 
 
@@ -288,7 +284,7 @@ namespace PribeTia.Data.Sybase
             int ret = 0;
             using (var connector = new Connector(connectionString))
             {
-                ret = connector.ExecuteNonQuery(adsC as IDbCommand);
+                ret = connector.ExecuteNonQuery(adsC);
             }
             return ret;
         }
@@ -342,7 +338,7 @@ namespace PribeTia.Data.Sybase
             var connector = new Connector(connectionString);
             try
             {
-                return connector.ExecuteReader(adsC as IDbCommand);
+                return connector.ExecuteReader(adsC);
             }
             catch
             {
@@ -355,14 +351,9 @@ namespace PribeTia.Data.Sybase
         #endregion Methods
 
         #region Helpers
-        /// <summary>
-        /// The constructor already sets the text; the extra assignment changes nothing.
-        /// </summary>
         private static AdsCommand GetAdsCommand(string sql)
         {
-            var adsC = new AdsCommand(sql);
-            adsC.CommandText = sql;
-            return adsC;
+            return new AdsCommand(sql);
         }
         /// <summary>
         /// Returns true only when the command had no connection and was given this instance's

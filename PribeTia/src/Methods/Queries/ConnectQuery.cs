@@ -45,15 +45,11 @@ namespace PribeTia.Methods.Queries
 
         public static ConnectQuery GetActiveQueryByType(int typeId)
         {
-            DataTable qdt = SelectActiveQueryByType(typeId);
-            ConnectQuery q = LoadQueryObject(qdt);
-            return q;
+            return LoadQueryObject(SelectActiveQueryByType(typeId));
         }
         public static ConnectQuery GetQueryById(int queryId)
         {
-            DataTable qdt = SelectQueryById(queryId);
-            ConnectQuery q = LoadQueryObject(qdt);
-            return q;
+            return LoadQueryObject(SelectQueryById(queryId));
         }
 
         public static ConnectQuery SaveNewQuery(ConnectQuery oldQ, int queryTypeId, string newQueryString)
@@ -61,7 +57,7 @@ namespace PribeTia.Methods.Queries
             string d = DateTime.Now.ToString("M/d/yyyy");
             ConnectQuery q = new ConnectQuery(0, queryTypeId, newQueryString, d, true);
             q.Id = InsertQuery(q);
-            bool mq = MarkQueryInactive(oldQ.Id);
+            MarkQueryInactive(oldQ.Id);
             return q;
         }
         #region INSERT, UPDATE and DELETE
@@ -83,7 +79,7 @@ namespace PribeTia.Methods.Queries
             sql.AppendLine(" \"{0}\"", queryInfo.FullName); 
             sql.AppendLine(" (TypeID, Query, InsertDate, IsActive) ");
             sql.AppendLine(" VALUES ({0}, '{1}', '{2}' , {3})" , q.TypeId, queryText, q.InsertDate, q.IsActive);
-            bool r = Utils.RunPribeTiaSqlbool(sql.ToString());
+            Utils.RunPribeTiaSqlbool(sql.ToString());
 
             return GetMaxIdFromTable("Queries");
         }
@@ -104,7 +100,7 @@ namespace PribeTia.Methods.Queries
             sql.AppendLine(" \"{0}\"", queryInfo.FullName);
             sql.AppendLine(" SET IsActive = 0");
             sql.AppendLine(" WHERE Id = {0} ", queryId);
-            bool r = Utils.RunPribeTiaSqlbool(sql.ToString());
+            Utils.RunPribeTiaSqlbool(sql.ToString());
 
             return true;
         }
@@ -127,9 +123,7 @@ namespace PribeTia.Methods.Queries
             sql.AppendLine(" \"{0}\"", queryInfo.FullName);
             sql.AppendLine(" WHERE IsActive = 1 AND TypeId = {0}", queryType);
 
-            DataTable dt = Utils.RunPribeTiaSqldt(sql.ToString());
-
-            return dt;
+            return Utils.RunPribeTiaSqldt(sql.ToString());
         }
 
         private static DataTable SelectQueryById(int queryId)
@@ -148,15 +142,13 @@ namespace PribeTia.Methods.Queries
             sql.AppendLine(" \"{0}\"", queryInfo.FullName);
             sql.AppendLine(" WHERE ID = {0}", queryId);
 
-            DataTable  dt  = Utils.RunPribeTiaSqldt(sql.ToString());
-
-            return dt;
+            return Utils.RunPribeTiaSqldt(sql.ToString());
         }
         #endregion
 
         private static ConnectQuery LoadQueryObject(DataTable dt)
         {
-            ConnectQuery q = dt.AsEnumerable().Select(row => new ConnectQuery
+            return dt.AsEnumerable().Select(row => new ConnectQuery
                 {
                     Id = row.Field<int>("Id"),
                     TypeId = row.Field<int>("TypeId"),
@@ -164,7 +156,6 @@ namespace PribeTia.Methods.Queries
                     InsertDate = row.Field<string>("InsertDate"),
                     IsActive = row.Field<bool>("IsActive"),
                 }).SingleOrDefault();
-            return q;
         }
 
         private static int GetMaxIdFromTable(string table)
@@ -183,9 +174,7 @@ namespace PribeTia.Methods.Queries
             sql.AppendLine(" \"{0}\"", f.FullName);
 
             DataTable dt = Utils.RunPribeTiaSqldt(sql.ToString());
-            int maxitem = dt.AsEnumerable().Select(row => row.Field<int>("EXPR")).SingleOrDefault();
-
-            return maxitem;
+            return dt.AsEnumerable().Select(row => row.Field<int>("EXPR")).SingleOrDefault();
         }
     }
 }
