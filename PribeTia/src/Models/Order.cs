@@ -58,7 +58,7 @@ namespace PribeTia.Models
                 // the header must be posted first.
                 order.NewOrderId = SendOrderHeaderRequest(order);
                 Shipping.SetShipToAddress(order.NewOrderId, order.OrderShipping.ShippingAddressId);
-                Phone.DoPhoneStuff(order);
+                Phone.SavePhones(order);
                 OrderLine.DoLineWork(order);
                 // Note comes from DBNull.ToString, so an empty string means no note; no note
                 // record is created then.
@@ -277,11 +277,9 @@ namespace PribeTia.Models
         /// </summary>
         public static DataTable ListOfOrdersToProcess(string[] enabledLocations, System.IO.FileInfo lensRxState)
         {
-            DataTable retVal = null;
             var sql = new StringBuilder(1024);
             var connection = DbConfiguration.CompulinkDsnConnectionString;
             //Main LENS_RX information:
-            sql.Clear();
             sql.AppendLine("select");
             sql.AppendLine("	st.Id as StateId, rx.JOBUNIQUE, rx.LENSUNIQUE, rx.PATUNIQUE, b.BILLUNIQUE,");
             sql.AppendLine("	rx.ADD_LOC, rx.SHIPTOPAT, rx.DATE,");
@@ -320,7 +318,7 @@ namespace PribeTia.Models
             //Not locations that are blank:
             sql.AppendLine(" and");
             sql.AppendLine("	rx.ADD_LOC <> ''");
-            retVal = TelmeNix.Data.Odbc.Connector.GetDataTable(connection, sql);
+            DataTable retVal = TelmeNix.Data.Odbc.Connector.GetDataTable(connection, sql);
             Log4Net.LogDebug("ListOfOrdersToProcess: " + retVal.ToJson());
             return retVal;
         }
@@ -333,7 +331,6 @@ namespace PribeTia.Models
         public static bool MarkedForPickup(int lensUnique)
         {
             var sql = new StringBuilder(1024);
-            sql.Clear();
             sql.AppendLine("delete from");
             sql.AppendLine("	LENS_RX_STATE");
             sql.AppendLine("where");
@@ -360,7 +357,6 @@ namespace PribeTia.Models
         public static int? GetStateId(int lensUnique)
         {
             var sql = new StringBuilder(1024);
-            sql.Clear();
             sql.AppendLine("select");
             sql.AppendLine("	st.Id");
             sql.AppendLine("from");

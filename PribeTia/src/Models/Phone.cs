@@ -42,7 +42,7 @@ namespace PribeTia.Models
         /// performs the update
         /// </summary>
         /// <param name="o"></param>
-        public static void DoPhoneStuff(Order o)
+        public static void SavePhones(Order o)
         {
             BasicResponse<PhoneResult[]> response = ApiConnector.Request<PhoneResult[]>(string.Format("People/{0}/Phones/",
                 o.Patient.NewPersonId));
