@@ -56,8 +56,8 @@ namespace PribeTia.Models
                 CellPhone = PribeTia.Models.Phone.LoadPhone(PhoneType.Cell, cellPhone)
             };
 
-            // AddNewPatient reads patient.NewPersonId, so the person must be created before the patient;
-            // swapping these two lines would send a zero PersonId.
+            // AddNewPatient reads patient.NewPersonId, so the person must be created before the
+            // patient; swapping these two lines would send a zero PersonId.
             patient.NewPersonId = Patient.AddNewPerson(patient);
             patient.NewPatientId = Patient.AddNewPatient(patient);
             // Addresses are read back by person id, so they reflect what the service stored for
